@@ -1,0 +1,31 @@
+using MvvmCross.Core.Navigation;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
+using Plugin.Connectivity;
+
+namespace ProducerAccessApp.Core.ViewModels
+{
+
+	public abstract class BaseOnlineViewModel : MvxViewModel, IOnlineViewModel
+	{
+		bool _initalizationComplete;
+
+		/// <summary>
+		/// Read live on every access, so it reflects connectivity now rather than when the view
+		/// model was built.
+		/// </summary>
+		public bool Online => CrossConnectivity.Current.IsConnected;
+
+		public bool InitializationComplete
+		{
+			get { return _initalizationComplete; }
+			// Protected so only the derived view model marks when its own loading has finished.
+			protected set { SetProperty(ref _initalizationComplete, value); }
+		}
+
+		public void ShowMenu()
+		{
+			Mvx.Resolve<IMvxNavigationService>().Navigate<MenuViewModel>();
+		}
+	}
+}
