@@ -7,6 +7,6 @@ namespace ProducerAccessApp.Core.RestApi
         /// <summary>
         /// All REST clients in these services use this base address.
         /// </summary>
-        public string ApiBase => _apiEndPoint;
+        public string ApiBase => System.Environment.GetEnvironmentVariable("PRODUCER_ACCESS_API") ?? _apiEndPoint;
     }
 }

@@ -2,7 +2,7 @@ namespace ProducerAccessApp.Core.Security
 {
     public static class OpenIdConfig
     {
-        public static string Authority { get; } = "https://auth.growerportal.example";
+        public static string Authority => System.Environment.GetEnvironmentVariable("PRODUCER_ACCESS_AUTHORITY") ?? "https://auth.growerportal.example";
 
         /// <summary>
         /// Placeholder values; replace both with the registered client's credentials before signing

@@ -6,7 +6,7 @@ using System.Net.Http;
 
 namespace ProducerAccessApp.Core.RestApi.Settings
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface IAlertsSettingsApi
     {
         HttpClient Client { get; }

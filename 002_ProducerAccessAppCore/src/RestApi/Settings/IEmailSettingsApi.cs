@@ -5,7 +5,7 @@ using System.Net.Http;
 
 namespace ProducerAccessApp.Core.RestApi.Settings
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface IEmailSettingsApi
     {
         /// <summary>

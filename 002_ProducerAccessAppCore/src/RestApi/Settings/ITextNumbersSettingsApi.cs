@@ -6,7 +6,7 @@ using Refit;
 
 namespace ProducerAccessApp.Core.RestApi.Settings
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface ITextNumbersSettingsApi
     {
         HttpClient Client { get; }
