@@ -12,6 +12,7 @@ using ProducerAccessApp.Core.ViewModels.Skt;
 using System;
 using ProducerAccessApp.Core.ViewModels.ModuleTracking;
 using ProducerAccessApp.Core.ViewModels.Invoicing;
+using ProducerAccessApp.Core.ViewModels.Documents;
 using ProducerAccessApp.Core.ViewModels.Settings;
 using ProducerAccessApp.Core.Security.Models;
 using MvvmCross.Plugins.Messenger;
@@ -156,9 +157,9 @@ namespace ProducerAccessApp.Core.ViewModels
 		}
 
 		/// <summary>
-		/// Item order is fixed: Accounts, then optional Modules and AddModules, then Statements and
-		/// CheckRegister. AddModules shows only when ShowModuleInfo is also true; for example
-		/// ShowModuleInfo false with AllowModuleCallIn true gives three items.
+		/// Item order is fixed: Accounts, then optional Modules and AddModules, then Statements,
+		/// CheckRegister and Signatures. AddModules shows only when ShowModuleInfo is also true; for example
+		/// ShowModuleInfo false with AllowModuleCallIn true gives four items.
 		/// </summary>
 		private void InitializeMenu(Producer producer)
 		{
@@ -200,6 +201,12 @@ namespace ProducerAccessApp.Core.ViewModels
 			{
 				ItemType = MenuItem.MenuItemType.CheckRegister,
 				ViewModelType = typeof(PaymentsViewModel)
+			});
+
+			MenuItems.Add(new MenuItem
+			{
+				ItemType = MenuItem.MenuItemType.Signatures,
+				ViewModelType = typeof(SignatureRequestsViewModel)
 			});
 		}
 	}

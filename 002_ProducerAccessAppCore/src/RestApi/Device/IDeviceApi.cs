@@ -6,7 +6,7 @@ using System.Net.Http;
 
 namespace ProducerAccessApp.Core.RestApi.Device
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface IDeviceApi
     {
         HttpClient Client { get; }

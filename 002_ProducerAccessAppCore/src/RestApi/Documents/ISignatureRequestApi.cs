@@ -6,7 +6,7 @@ using System.Net.Http;
 
 namespace ProducerAccessApp.Core.RestApi.Documents
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface ISignatureRequestApi
     {
         HttpClient Client { get; }

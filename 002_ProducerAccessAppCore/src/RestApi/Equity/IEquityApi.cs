@@ -6,7 +6,7 @@ using Refit;
 
 namespace ProducerAccessApp.Core.RestApi.Equity
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface IEquityApi
     {
         HttpClient Client { get; }

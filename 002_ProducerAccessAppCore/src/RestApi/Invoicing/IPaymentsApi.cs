@@ -7,7 +7,7 @@ using System.Net.Http;
 
 namespace ProducerAccessApp.Core.RestApi.Invoicing
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface IPaymentsApi
     {
         HttpClient Client { get; }

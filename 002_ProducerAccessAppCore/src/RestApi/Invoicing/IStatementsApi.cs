@@ -6,7 +6,7 @@ using System.Net.Http;
 
 namespace ProducerAccessApp.Core.RestApi.Invoicing
 {
-    [Preserve]
+    [RefitInternalGenerated.Preserve]
     public interface IStatementsApi
     {
         HttpClient Client { get; }

@@ -110,7 +110,7 @@ namespace ProducerAccessApp.Core.Services.Skt
         /// <param name="accountId"></param>
         /// <param name="summaryType"></param>
         /// <returns></returns>
-        public async Task<ScaleTicketSummary> GetScaleTicketSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.SummaryYearToDate)
+        public async Task<ScaleTicketSummary> GetScaleTicketSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.YearToDate)
         {
             string key = String.Format(_scaleTicketSummaryKeyFormat, producerId, accountId, summaryType);
 
@@ -135,7 +135,7 @@ namespace ProducerAccessApp.Core.Services.Skt
         /// <param name="accountId"></param>
         /// <param name="summaryType"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<ScaleTicket>> GetScaleTicketsAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.SummaryYearToDate)
+        public async Task<IEnumerable<ScaleTicket>> GetScaleTicketsAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.YearToDate)
         {
             string key = String.Format(_scaleTicketsKeyFormat, producerId, accountId, summaryType);
 
@@ -160,7 +160,7 @@ namespace ProducerAccessApp.Core.Services.Skt
         /// <param name="accountId"></param>
         /// <param name="summaryType"></param>
         /// <returns></returns>
-        public async Task<ClassSummary> GetClassSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.SummaryYearToDate)
+        public async Task<ClassSummary> GetClassSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.YearToDate)
         {
             string key = String.Format(_classSummaryKeyFormat, producerId, accountId, summaryType);
 

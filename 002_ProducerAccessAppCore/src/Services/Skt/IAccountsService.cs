@@ -19,12 +19,12 @@ namespace ProducerAccessApp.Core.Services.Skt
         Task<Account> GetAccountAsync(string producerId, long accountId);
 
         /// <summary>
-        /// All three summary calls group by month unless another SummaryType is passed.
+        /// All three summary calls cover the year to date unless another SummaryType is passed.
         /// </summary>
-        Task<ScaleTicketSummary> GetScaleTicketSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.Month);
+        Task<ScaleTicketSummary> GetScaleTicketSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.YearToDate);
 
-        Task<IEnumerable<ScaleTicket>> GetScaleTicketsAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.Month);
+        Task<IEnumerable<ScaleTicket>> GetScaleTicketsAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.YearToDate);
 
-        Task<ClassSummary> GetClassSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.Month);
+        Task<ClassSummary> GetClassSummaryAsync(string producerId, long accountId, SummaryType summaryType = SummaryType.YearToDate);
     }
 }    

@@ -14,7 +14,6 @@ using ProducerAccessApp.Core.Extensions;
 using ProducerAccessApp.Core.Models;
 using ProducerAccessApp.Core.Services;
 using ProducerAccessApp.Core.Services.ModuleTracking;
-using ProducerAccessApp.Core.Services.Online;
 using System.Collections.Generic;
 using ProducerAccessApp.Core.ViewModels.ModuleTracking.Messages;
 using ProducerAccessApp.Core.ViewModels.ModuleTracking.Parameters;

@@ -4,7 +4,6 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
 using ProducerAccessApp.Core.Services;
 using ProducerAccessApp.Core.Services.ModuleTracking;
-using ProducerAccessApp.Core.Services.Online;
 using System.Threading.Tasks;
 using System.Windows.Input;
 

@@ -83,7 +83,7 @@ namespace ProducerAccessApp.Core.ViewModels.Settings
       _alertsProfile.ReceiveSktTextAlerts = ReceiveSktTextAlerts;
       var result = await _alertsProfileService.UpdateAlertsProfileAsync(_alertsProfile);
 
-      if (result == UploadResult.Success)
+      if (result == UploadResult.Completed)
       {
         SaveMessage = "Alerts Profile Updated";
         // On success the screen closes; on failure it stays open with the message so the user can

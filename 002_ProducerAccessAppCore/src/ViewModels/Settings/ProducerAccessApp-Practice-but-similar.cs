@@ -149,10 +149,10 @@ namespace ProducerAccessApp.Core.ViewModels.Settings
 				var saveSettings = new EmailSettings { EmailAddress = EmailAddress };
 				var uploadResult = await _emailSettingsService.UpdateEmailSettings(saveSettings);
 
-				if (uploadResult == UploadResult.Success)
+				if (uploadResult == UploadResult.Completed)
 				{
 					SaveMessage = "Email Address Updated";
-					// Closes only on Success; any other result keeps the screen open so the
+					// Closes only on Completed; any other result keeps the screen open so the
 					// address can be corrected.
 					Close(this);
 				}
@@ -279,7 +279,7 @@ namespace ProducerAccessApp.Core.ViewModels.Settings
 			try
 			{
 				UploadResult uploadResult = await _futuresProfileService.UpdateFuturesAlertProfile(profile);
-				if (uploadResult == UploadResult.Success)
+				if (uploadResult == UploadResult.Completed)
 				{
 					// Status is set to Success before Close so the view can react before the
 					// screen goes away.

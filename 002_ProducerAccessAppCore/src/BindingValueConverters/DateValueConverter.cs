@@ -1,0 +1,14 @@
+using System;
+using System.Globalization;
+using MvvmCross.Platform.Converters;
+
+namespace ProducerAccessApp.Core.BindingValueConverters
+{
+    public class DateValueConverter : MvxValueConverter<DateTime, string>
+    {
+        protected override string Convert(DateTime value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+        }
+    }
+}

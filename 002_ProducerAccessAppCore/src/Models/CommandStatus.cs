@@ -1,0 +1,9 @@
+namespace ProducerAccessApp.Core.Models
+{
+    public enum CommandStatus
+    {
+        Running,
+        Success,
+        Fail
+    }
+}

@@ -1,0 +1,9 @@
+namespace ProducerAccessApp.Core.Models.ModuleTracking
+{
+    public enum LocationStatus
+    {
+        NotRequested,
+        Located,
+        LocationError
+    }
+}

@@ -1,0 +1,9 @@
+namespace ProducerAccessApp.Core.Models
+{
+    public enum UploadResult
+    {
+        Completed,
+        AddedToOfflineQueue,
+        Failed
+    }
+}
