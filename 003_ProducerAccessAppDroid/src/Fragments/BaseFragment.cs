@@ -103,7 +103,7 @@ namespace ProducerAccessApp.Droid.Fragments
                 {
                     // Fires on every assignment of false, not only on a change, so a repeated
                     // false shows the snackbar again.
-                    Snackbar.Make(_parent, Resource.String.you_are_currently_offline, Snackbar.LengthLong).SetWarningTheme(Context).Show();
+                    Snackbar.Make(_parent, OfflineMessage, Snackbar.LengthLong).SetWarningTheme(Context).Show();
                 }
             }
         }

@@ -8,7 +8,7 @@ namespace ProducerAccessApp.Droid.Fragments
     /// Added to the back stack, so back returns to the previous screen. The base class reports
     /// offline state.
     /// </summary>
-    [MvxFragmentPresentation(ActivityHostViewModelType = typeof(HomeViewModel), FragmentContentId = Resource.Id.home_fragment_container, AddToBackStack = true)]
+    [MvxFragmentPresentation(ActivityHostViewModelType = typeof(HomeViewModel), FragmentContentId = Resource.Id.container_content, AddToBackStack = true)]
     [Register("NewsAndInformationFragment")]
     public class NewsAndInformationFragment : BaseOnlineFragment<NewsAndInformationViewModel>
     {

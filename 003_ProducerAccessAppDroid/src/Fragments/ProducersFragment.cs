@@ -7,7 +7,7 @@ namespace ProducerAccessApp.Droid.Fragments
     /// <summary>
     /// Uses the plain base class, so this screen shows no offline snackbar.
     /// </summary>
-    [MvxFragmentPresentation(ActivityHostViewModelType = typeof(HomeViewModel), FragmentContentId = Resource.Id.home_fragment_container, AddToBackStack = true)]
+    [MvxFragmentPresentation(ActivityHostViewModelType = typeof(HomeViewModel), FragmentContentId = Resource.Id.container_content, AddToBackStack = true)]
     [Register("ProducersFragment")]
     public class ProducersFragment : BaseFragment<ProducersViewModel>
     {

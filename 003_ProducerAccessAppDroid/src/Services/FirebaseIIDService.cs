@@ -41,7 +41,7 @@ namespace ProducerAccessApp.Droid.Services
             {
                 try
                 {
-                    await pushNotificationService.SaveRegistrationAsync(token, PushService.Firebase);
+                    await pushNotificationService.SaveRegistrationAsync(token, PushService.Google);
                     Log.Debug(TAG, "Sent token");
                 }
                 catch (Exception ex)

@@ -19,7 +19,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
     /// the previous screen.
     /// </summary>
-    [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.content_frame, AddToBackStack = true)]
+    [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.container_content, AddToBackStack = true)]
     [Register("AddTextNumberFragment")]
     public class AddTextNumberFragment : BaseOnlineFragment<AddTextNumberViewModel>
     {
@@ -74,7 +74,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
         }
 
         /// <summary>
-        /// Success and Error each show their own message; any other status shows nothing.
+        /// Success and Fail each show their own message; any other status shows nothing.
         /// </summary>
         public CommandStatus AddCommandStatus
         {
@@ -88,7 +88,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
                     case CommandStatus.Success:
                         message = this.GetString(Resource.String.message_add_number_success);
                         break;
-                    case CommandStatus.Error:
+                    case CommandStatus.Fail:
                         message = this.GetString(Resource.String.message_add_number_error);
                         break;
                     default:

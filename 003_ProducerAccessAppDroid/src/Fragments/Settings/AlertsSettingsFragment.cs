@@ -17,7 +17,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
     /// the previous screen.
     /// </summary>
-    [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.content_frame, AddToBackStack = true)]
+    [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.container_content, AddToBackStack = true)]
     [Register("AlertsSettingsFragment")]
     public class AlertsSettingsFragment : BaseOnlineFragment<AlertsSettingsViewModel>
     {

@@ -88,11 +88,11 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
                 // snackBarMessageId null and shows nothing.
                 switch (_updateCommandStatus)
                 {
-                    case CommandStatus.UpdateSucceeded:
+                    case CommandStatus.Success:
                         snackBarMessageId = Resource.String.futures_alert_settings_update_is_success;
                         break;
 
-                    case CommandStatus.UpdateFailed:
+                    case CommandStatus.Fail:
                         snackBarMessageId = Resource.String.futures_alert_settings_update_is_failure;
                         break;
                 }

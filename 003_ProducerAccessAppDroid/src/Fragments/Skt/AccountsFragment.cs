@@ -8,7 +8,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
     /// the previous screen.
     /// </summary>
-    [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.content_frame, AddToBackStack = true)]
+    [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.container_content, AddToBackStack = true)]
     [Register("AccountsFragment")]
     public class AccountsFragment : BaseOnlineListWithEmptySupportFragment<Core.ViewModels.Skt.AccountsViewModel>
     {
