@@ -93,7 +93,7 @@ namespace Stubs.Server
             foreach (var s in st.Statements) { s.CropYear += cy; s.StatementDate = today.AddDays(s.Day); }
             foreach (var p in st.Payments) { p.CheckDate = today.AddDays(p.Day); p.PaidDate = today.AddDays(p.PaidDay); }
             foreach (var r in st.SignatureRequests) { r.StatusTimestamp = DateTimeOffset.Now.Date.AddDays(r.Day).AddHours(10); r.StatusDescription = Describe(r.Status); }
-            foreach (var c in st.CallInAccounts) c.AccountId = $"{c.GinCode}-{c.AccountNo}-{c.LotNo}-{c.BlockNo}";
+            foreach (var c in st.CallInAccounts) c.AccountId = $"{c.GinCode}-{c.AccountNo}-{c.LotNo}" + (c.BlockNo == null ? "" : $"-{c.BlockNo}");
             return st;
         }
 

@@ -224,7 +224,8 @@ namespace Stubs.Server
             g.MapDelete("/PushNotificationRegistration/{pushService}/{registrationToken}", (string pushService, string registrationToken) => Locked(() =>
             {
                 if (!Enum.TryParse<PushService>(pushService, true, out var ps)) return Results.BadRequest("Unknown push service");
-                return s.PushRegistrations.RemoveAll(x => x.PushService == ps && x.RegistrationToken == registrationToken) > 0 ? Results.Ok() : Results.NotFound();
+                var token = Uri.UnescapeDataString(registrationToken);
+                return s.PushRegistrations.RemoveAll(x => x.PushService == ps && x.RegistrationToken == token) > 0 ? Results.Ok() : Results.NotFound();
             }));
 
             // The member's settings.
