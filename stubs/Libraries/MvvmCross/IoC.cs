@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using MvvmCross.Platform.IoC;
 
 namespace MvvmCross.Platform.IoC
@@ -79,10 +78,23 @@ namespace MvvmCross.Platform.IoC
         public void RegisterSingleton(Type type, object theObject) => Set(type, () => theObject);
         public void RegisterSingleton<TInterface>(TInterface theObject) where TInterface : class => RegisterSingleton(typeof(TInterface), theObject);
 
+        /// <summary>Built on first resolve; a failed build is tried again on the next resolve.</summary>
         public void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class
         {
-            var lazy = new Lazy<TInterface>(theConstructor, LazyThreadSafetyMode.ExecutionAndPublication);
-            Set(typeof(TInterface), () => lazy.Value);
+            TInterface instance = null;
+            var building = false;
+            var gate = new object();
+            Set(typeof(TInterface), () =>
+            {
+                lock (gate)
+                {
+                    if (instance != null) return instance;
+                    if (building) throw new MvxIoCResolveException("Circular dependency while building " + typeof(TInterface).FullName);
+                    building = true;
+                    try { return instance = theConstructor(); }
+                    finally { building = false; }
+                }
+            });
         }
 
         public void RegisterType(Type tFrom, Type tTo) => Set(tFrom, () => IoCConstruct(tTo));
