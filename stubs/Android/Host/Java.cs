@@ -1,0 +1,135 @@
+// Stand-in for Xamarin.Android's Java bridge (Java.Lang, Java.IO, Android.Runtime): plain .NET objects,
+// no Java underneath. Only the members the app and the MvvmCross replacement call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Java.Lang
+{
+    public interface IJavaObject : IDisposable
+    {
+        IntPtr Handle { get; }
+    }
+
+    /// <summary>Base of every Android object of the stand-in.</summary>
+    public class Object : IJavaObject
+    {
+        public Object() { }
+        public Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
+        public IntPtr Handle => IntPtr.Zero;
+        public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
+        protected virtual void Dispose(bool disposing) { }
+        public static implicit operator Object(string s) => s == null ? null : new String(s);
+    }
+
+    public interface ICharSequence : IEnumerable<char>, IJavaObject
+    {
+        int Length();
+        char CharAt(int index);
+        string ToString();
+    }
+
+    public sealed class String : Object, ICharSequence
+    {
+        readonly string _s;
+        public String(string s) { _s = s ?? ""; }
+        public int Length() => _s.Length;
+        public char CharAt(int index) => _s[index];
+        public override string ToString() => _s;
+        public IEnumerator<char> GetEnumerator() => _s.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => _s.GetEnumerator();
+        public override bool Equals(object obj) => obj is String o && o._s == _s;
+        public override int GetHashCode() => _s.GetHashCode();
+    }
+
+    public interface IRunnable : IJavaObject
+    {
+        void Run();
+    }
+
+    public class Runnable : Object, IRunnable
+    {
+        readonly Action _action;
+        public Runnable(Action action) { _action = action; }
+        public virtual void Run() => _action?.Invoke();
+    }
+
+    public class Throwable : System.Exception
+    {
+        public Throwable() { }
+        public Throwable(string message) : base(message) { }
+    }
+
+    public class Exception : Throwable
+    {
+        public Exception() { }
+        public Exception(string message) : base(message) { }
+    }
+
+    public class RuntimeException : Exception
+    {
+        public RuntimeException() { }
+        public RuntimeException(string message) : base(message) { }
+    }
+
+    public class IllegalStateException : RuntimeException
+    {
+        public IllegalStateException(string message) : base(message) { }
+    }
+
+    public class IllegalArgumentException : RuntimeException
+    {
+        public IllegalArgumentException(string message) : base(message) { }
+    }
+}
+
+namespace Java.IO
+{
+    public class File : Java.Lang.Object
+    {
+        public File(string path) { AbsolutePath = path; }
+        public File(File parent, string name) { AbsolutePath = System.IO.Path.Combine(parent.AbsolutePath, name); }
+        public string AbsolutePath { get; }
+        public string Path => AbsolutePath;
+        public string Name => System.IO.Path.GetFileName(AbsolutePath);
+        public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
+        public bool Mkdirs() { System.IO.Directory.CreateDirectory(AbsolutePath); return true; }
+        public override string ToString() => AbsolutePath;
+    }
+}
+
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+
+    /// <summary>The Java name a class is known by; the layout inflater finds custom views by it.</summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class RegisterAttribute : Attribute
+    {
+        public RegisterAttribute(string name) { Name = name; }
+        public RegisterAttribute(string name, string signature, string connector) { Name = name; }
+        public string Name { get; }
+        public bool DoNotGenerateAcw { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute { }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+        public bool Conditional { get; set; }
+    }
+
+    public static class ResourceIdManager
+    {
+        /// <summary>On Android this fixes library ids up at run time; here the ids are already final.</summary>
+        public static void UpdateIdValues() { }
+    }
+
+    public static class JavaObjectExtensions
+    {
+        public static T JavaCast<T>(this Java.Lang.IJavaObject instance) where T : class => instance as T;
+    }
+}

@@ -1,0 +1,278 @@
+// Stand-in for Android's main looper (Android.OS: Looper, Handler, Bundle, Binder, SystemClock): one UI
+// thread with its own SynchronizationContext runs the app's code, lifecycle and every console command.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+
+namespace Stubs.Android
+{
+    /// <summary>
+    /// The app's single UI thread. Post/Send queue work on it; IsMainThread tells whether the caller is on it;
+    /// WaitForIdle returns once its queue has been empty (and no HTTP request of the process is in flight,
+    /// no delayed post is due soon) for a quiet period, or the timeout passed.
+    /// </summary>
+    public static class MainThread
+    {
+        static readonly object _lock = new object();
+        static readonly Queue<Action> _queue = new Queue<Action>();
+        static readonly List<(DateTime due, Action action)> _delayed = new List<(DateTime, Action)>();
+        static Thread _thread;
+        static bool _running;
+        static DateTime _lastBusy = DateTime.UtcNow;
+
+        /// <summary>Exceptions the app's code threw on the UI thread (an app crash on Android), oldest first.</summary>
+        public static List<Exception> Errors { get; } = new List<Exception>();
+
+        public static SynchronizationContext Context { get; } = new MainSynchronizationContext();
+
+        public static bool IsMainThread => Thread.CurrentThread == _thread;
+
+        static MainThread()
+        {
+            HttpWatch.Start();
+            _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+            _thread.Start();
+        }
+
+        /// <summary>Queue an action on the UI thread (Handler.post).</summary>
+        public static void Post(Action action)
+        {
+            lock (_lock) { _queue.Enqueue(action); _lastBusy = DateTime.UtcNow; Monitor.PulseAll(_lock); }
+        }
+
+        public static void PostDelayed(Action action, long delayMillis)
+        {
+            if (delayMillis <= 0) { Post(action); return; }
+            var entry = (DateTime.UtcNow.AddMilliseconds(delayMillis), action);
+            lock (_lock) { _delayed.Add(entry); Monitor.PulseAll(_lock); }
+        }
+
+        public static void RemoveCallbacks(Action action)
+        {
+            lock (_lock) _delayed.RemoveAll(d => d.action == action);
+        }
+
+        /// <summary>Run on the UI thread and wait for it (inline when already there); exceptions reach the caller.</summary>
+        public static T Send<T>(Func<T> func)
+        {
+            if (IsMainThread) return func();
+            T result = default;
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                lock (_lock)
+                {
+                    _queue.Enqueue(() => { try { result = func(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                    Monitor.PulseAll(_lock);
+                }
+                done.Wait();
+            }
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            return result;
+        }
+
+        public static void Send(Action action) => Send<object>(() => { action(); return null; });
+
+        /// <summary>Run here if on the UI thread, else post (Activity.runOnUiThread).</summary>
+        public static void Run(Action action)
+        {
+            if (IsMainThread) Guard(action); else Post(action);
+        }
+
+        /// <summary>
+        /// Wait until the app is idle: the UI queue empty and nothing running on it, no HTTP request in flight,
+        /// no delayed post due within two seconds, no queued thread-pool work, all for quietMillis in a row.
+        /// </summary>
+        public static bool WaitForIdle(int quietMillis = 250, int timeoutMillis = 20000)
+        {
+            if (IsMainThread) throw new InvalidOperationException("WaitForIdle on the UI thread");
+            var start = DateTime.UtcNow;
+            while ((DateTime.UtcNow - start).TotalMilliseconds < timeoutMillis)
+            {
+                bool busy;
+                lock (_lock)
+                {
+                    var now = DateTime.UtcNow;
+                    busy = _queue.Count > 0 || _running || HttpWatch.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0
+                           || _delayed.Exists(d => d.due < now.AddSeconds(2));
+                    if (busy) _lastBusy = now;
+                    else if ((now - _lastBusy).TotalMilliseconds >= quietMillis) return true;
+                }
+                Thread.Sleep(15);
+            }
+            return false;
+        }
+
+        static void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(Context);
+            while (true)
+            {
+                Action next = null;
+                lock (_lock)
+                {
+                    while (next == null)
+                    {
+                        var now = DateTime.UtcNow;
+                        int due = _delayed.FindIndex(d => d.due <= now);
+                        if (due >= 0) { next = _delayed[due].action; _delayed.RemoveAt(due); break; }
+                        if (_queue.Count > 0) { next = _queue.Dequeue(); break; }
+                        int wait = 1000;
+                        foreach (var d in _delayed) wait = Math.Min(wait, Math.Max(1, (int)(d.due - now).TotalMilliseconds));
+                        Monitor.Wait(_lock, wait);
+                    }
+                    _running = true;
+                }
+                Guard(next);
+                lock (_lock) { _running = false; _lastBusy = DateTime.UtcNow; }
+            }
+        }
+
+        static void Guard(Action action)
+        {
+            try { action(); }
+            catch (Exception e) { ReportError(e); }
+        }
+
+        /// <summary>Record an exception of the app's code (printed on stderr and by the console).</summary>
+        public static void ReportError(Exception e)
+        {
+            if (e is System.Reflection.TargetInvocationException t && t.InnerException != null) e = t.InnerException;
+            lock (Errors) Errors.Add(e);
+            Console.Error.WriteLine("[main thread] " + e);
+        }
+
+        sealed class MainSynchronizationContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => MainThread.Post(() => d(state));
+            public override void Send(SendOrPostCallback d, object state) => MainThread.Send(() => d(state));
+            public override SynchronizationContext CreateCopy() => this;
+        }
+
+        /// <summary>Counts the process's HTTP requests in flight through HttpClient's diagnostic events.</summary>
+        sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            static int _inFlight;
+            public static int InFlight => Volatile.Read(ref _inFlight);
+            public static void Start() => DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this, (name, a, b) => true);
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref _inFlight);
+                else if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref _inFlight);
+            }
+
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
+        }
+    }
+}
+
+namespace Android.OS
+{
+    using Stubs.Android;
+
+    public sealed class Looper : Java.Lang.Object
+    {
+        Looper() { }
+        public static Looper MainLooper { get; } = new Looper();
+        public static Looper MyLooper() => MainThread.IsMainThread ? MainLooper : null;
+        public static void Prepare() { }
+        public Java.Lang.Thread Thread => null;
+    }
+
+    /// <summary>Every handler posts to the one main thread.</summary>
+    public class Handler : Java.Lang.Object
+    {
+        public Handler() { }
+        public Handler(Looper looper) { }
+        public bool Post(Action action) { MainThread.Post(action); return true; }
+        public bool Post(Java.Lang.IRunnable r) { MainThread.Post(r.Run); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { MainThread.PostDelayed(action, delayMillis); return true; }
+        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) { MainThread.PostDelayed(r.Run, delayMillis); return true; }
+        public void RemoveCallbacks(Action action) => MainThread.RemoveCallbacks(action);
+        public Looper Looper => Looper.MainLooper;
+    }
+
+    public static class SystemClock
+    {
+        public static long ElapsedRealtime() => Environment.TickCount64;
+        public static long UptimeMillis() => Environment.TickCount64;
+    }
+
+    public interface IBinder : Java.Lang.IJavaObject { }
+
+    public class Binder : Java.Lang.Object, IBinder { }
+
+    public interface IParcelable : Java.Lang.IJavaObject { }
+
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.O;
+            public static string Release => "8.0";
+        }
+        public static string Model => "Stand-in";
+        public static string Manufacturer => "Stand-in";
+    }
+
+    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28 }
+
+    /// <summary>A key/value bag (string, int, bool, long, double, bundle, string lists...).</summary>
+    public class Bundle : Java.Lang.Object
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public Bundle() { }
+        public Bundle(Bundle other) { if (other != null) foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
+
+        public ICollection<string> KeySet() => new List<string>(_values.Keys);
+        public bool ContainsKey(string key) => _values.ContainsKey(key);
+        public bool IsEmpty => _values.Count == 0;
+        public int Size() => _values.Count;
+        public void Remove(string key) => _values.Remove(key);
+        public void Clear() => _values.Clear();
+        public void PutAll(Bundle other) { foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
+
+        public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
+        T Read<T>(string key, T fallback) => _values.TryGetValue(key, out var v) && v is T t ? t : fallback;
+
+        public void PutString(string key, string value) => _values[key] = value;
+        public string GetString(string key) => Read<string>(key, null);
+        public string GetString(string key, string defaultValue) => Read(key, defaultValue);
+        public void PutInt(string key, int value) => _values[key] = value;
+        public int GetInt(string key) => Read(key, 0);
+        public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
+        public void PutLong(string key, long value) => _values[key] = value;
+        public long GetLong(string key) => Read(key, 0L);
+        public long GetLong(string key, long defaultValue) => Read(key, defaultValue);
+        public void PutBoolean(string key, bool value) => _values[key] = value;
+        public bool GetBoolean(string key) => Read(key, false);
+        public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
+        public void PutDouble(string key, double value) => _values[key] = value;
+        public double GetDouble(string key) => Read(key, 0d);
+        public void PutFloat(string key, float value) => _values[key] = value;
+        public float GetFloat(string key) => Read(key, 0f);
+        public void PutBundle(string key, Bundle value) => _values[key] = value;
+        public Bundle GetBundle(string key) => Read<Bundle>(key, null);
+        public void PutStringArrayList(string key, IList<string> value) => _values[key] = value;
+        public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
+        public void PutStringArray(string key, string[] value) => _values[key] = value;
+        public string[] GetStringArray(string key) => Read<string[]>(key, null);
+        public void PutParcelable(string key, IParcelable value) => _values[key] = value;
+        public IParcelable GetParcelable(string key) => Read<IParcelable>(key, null);
+        public void PutSerializable(string key, object value) => _values[key] = value;
+    }
+}
+
+namespace Java.Lang
+{
+    public class Thread : Object { }
+}
