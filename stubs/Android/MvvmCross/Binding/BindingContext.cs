@@ -106,7 +106,14 @@ namespace MvvmCross.Binding.BindingContext
         public static IMvxTargetBindingFactory TargetFactory
             => Mvx.TryResolve(out IMvxTargetBindingFactoryRegistry registry) ? registry : Default;
 
-        static readonly MvxTargetBindingFactoryRegistry Default = new MvxTargetBindingFactoryRegistry();
+        static readonly MvxTargetBindingFactoryRegistry Default = NewDefault();
+
+        static MvxTargetBindingFactoryRegistry NewDefault()
+        {
+            var registry = new MvxTargetBindingFactoryRegistry();
+            MvvmCross.Binding.Droid.Target.MvxAndroidTargetFactories.Register(registry);
+            return registry;
+        }
 
         /// <summary>Null (with a log line) when the target has nothing of that name.</summary>
         public static MvxFullBinding Create(object target, MvxBindingDescription description, object dataContext)
