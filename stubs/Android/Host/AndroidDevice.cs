@@ -357,6 +357,12 @@ namespace Stubs.Android
             }
         }
 
+        /// <summary>The notifications posted since the last call.</summary>
+        public static List<Notification> TakeRecentNotifications()
+        {
+            lock (_notifications) { var list = RecentNotifications.ToList(); RecentNotifications.Clear(); return list; }
+        }
+
         internal static void CancelNotification(int id) { lock (_notifications) _notifications.RemoveAll(x => x.id == id); }
         internal static void CancelAllNotifications() { lock (_notifications) _notifications.Clear(); }
 
