@@ -117,11 +117,8 @@ namespace Akavache.Sqlite3
             if (_connection == null) throw new ObjectDisposedException(nameof(SQLitePersistentBlobCache));
         }
 
-        /// <summary>Runs the work now and hands back its outcome as a finished observable, as `await` expects.</summary>
+        /// <summary>Runs the work on the task pool, as Akavache does (an awaiting caller resumes later, never inline).</summary>
         internal static IObservable<T> Run<T>(Func<T> work)
-        {
-            try { return Observable.Return(work()); }
-            catch (Exception ex) { return Observable.Throw<T>(ex); }
-        }
+            => Observable.Start(work, System.Reactive.Concurrency.TaskPoolScheduler.Default);
     }
 }
