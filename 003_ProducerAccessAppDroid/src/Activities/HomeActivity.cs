@@ -18,6 +18,7 @@ namespace ProducerAccessApp.Droid.Activities
     public class HomeActivity : MvxAppCompatActivity<HomeViewModel>
     {
         private DrawerLayout _drawerLayout;
+        private bool _showDefaultView;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -29,13 +30,32 @@ namespace ProducerAccessApp.Droid.Activities
             if (savedInstanceState == null)
             {
                 ViewModel.ShowMenu();
-                ViewModel.ShowDefaultView();
+                _showDefaultView = true;
             }
 
             var token = FirebaseInstanceId.Instance.Token;
             if (!string.IsNullOrEmpty(token))
             {
                 ViewModel.UpdatePushRegistration(token, PushService.Google);
+            }
+        }
+
+        /// <summary>
+        /// The default view comes at the first resume, and only when the navigation that started this
+        /// activity (a screen it hosts, such as Accounts after login) put nothing into the content.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+
+            if (_showDefaultView)
+            {
+                _showDefaultView = false;
+                SupportFragmentManager.ExecutePendingTransactions();
+                if (SupportFragmentManager.FindFragmentById(Resource.Id.container_content) == null)
+                {
+                    ViewModel.ShowDefaultView();
+                }
             }
         }
 
