@@ -108,14 +108,18 @@ namespace Stubs.Android
             return () => dialog.Answer(w);
         });
 
-        /// <summary>The back key: closes the top dialog (its negative answer), else an open drawer, else the
+        /// <summary>The back key: closes the top dialog (answered negative, or positive for a lone OK), else an open drawer, else the
         /// activity's OnBackPressed (the fragment back stack first, then finish).</summary>
         public string Back() => Do(() =>
         {
             DeviceDialog dialog;
             lock (DeviceState.Dialogs) dialog = DeviceState.Dialogs.LastOrDefault();
             if (dialog != null)
-                return dialog.Negative != null ? () => dialog.Answer(-2) : () => { lock (DeviceState.Dialogs) DeviceState.Dialogs.Remove(dialog); };
+            {
+                if (dialog.Negative != null) return () => dialog.Answer(-2);
+                if (dialog.Positive != null && dialog.Options.Count == 0) return () => dialog.Answer(-1);
+                return () => { lock (DeviceState.Dialogs) DeviceState.Dialogs.Remove(dialog); };
+            }
             var activity = AndroidDevice.TopActivity;
             if (activity == null || activity.IsFinishing) return null;
             var drawer = activity.ContentRoot.Descendants().OfType<global::Android.Support.V4.Widget.DrawerLayout>()

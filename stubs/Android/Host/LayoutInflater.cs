@@ -21,6 +21,7 @@
 // are a TextView with id Android.Resource.Id.Text1; SimpleListItem2 a LinearLayout with Text1 and Text2.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -131,29 +132,53 @@ namespace Android.Views
             throw new InflateException($"{type.FullName} has no (Context, IAttributeSet) constructor");
         }
 
+        static List<Type> _viewTypes;
+        static int _assemblyCount;
+
+        /// <summary>The concrete view types of the loaded assemblies that can hold views (this one and those
+        /// referencing it); read again when more assemblies are loaded.</summary>
+        static List<Type> ViewTypes()
+        {
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            lock (_types)
+            {
+                if (_viewTypes == null || assemblies.Length != _assemblyCount)
+                {
+                    var host = typeof(View).Assembly;
+                    _viewTypes = assemblies.Where(a => !a.IsDynamic && (a == host || a.GetReferencedAssemblies().Any(r => r.Name == host.GetName().Name)))
+                        .SelectMany(SafeTypes).Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
+                    _assemblyCount = assemblies.Length;
+                }
+                return _viewTypes;
+            }
+        }
+
         /// <summary>The view type for a layout element name (see the file header), or null.</summary>
         public static Type FindViewType(string name)
         {
-            return _types.GetOrAdd(name, n =>
+            if (_types.TryGetValue(name, out var known)) return known;
+            var found = Lookup(name, ViewTypes());
+            if (found != null) _types[name] = found;
+            return found;
+        }
+
+        static Type Lookup(string n, List<Type> views)
+        {
+            if (!n.Contains('.'))
             {
-                var views = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(SafeTypes)
-                    .Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
-                if (!n.Contains('.'))
+                foreach (var ns in new[] { "Android.Widget.", "Android.Views.", "Android.Webkit." })
                 {
-                    foreach (var ns in new[] { "Android.Widget.", "Android.Views.", "Android.Webkit." })
-                    {
-                        var t = views.FirstOrDefault(v => v.FullName == ns + n);
-                        if (t != null) return t;
-                    }
-                    return views.FirstOrDefault(v => string.Equals(v.Name, n, StringComparison.OrdinalIgnoreCase));
+                    var t = views.FirstOrDefault(v => v.FullName == ns + n);
+                    if (t != null) return t;
                 }
-                var mapped = n.StartsWith("android.", StringComparison.Ordinal)
-                    ? string.Join(".", n.Split('.').Select(s => char.ToUpperInvariant(s[0]) + s.Substring(1)))
-                    : n;
-                return views.FirstOrDefault(v => string.Equals(v.FullName, mapped, StringComparison.OrdinalIgnoreCase))
-                    ?? views.FirstOrDefault(v => string.Equals(v.GetCustomAttribute<Android.Runtime.RegisterAttribute>(false)?.Name, n, StringComparison.OrdinalIgnoreCase))
-                    ?? views.FirstOrDefault(v => string.Equals(v.FullName, n, StringComparison.OrdinalIgnoreCase));
-            });
+                return views.FirstOrDefault(v => string.Equals(v.Name, n, StringComparison.OrdinalIgnoreCase));
+            }
+            var mapped = n.StartsWith("android.", StringComparison.Ordinal)
+                ? string.Join(".", n.Split('.').Select(s => char.ToUpperInvariant(s[0]) + s.Substring(1)))
+                : n;
+            return views.FirstOrDefault(v => string.Equals(v.FullName, mapped, StringComparison.OrdinalIgnoreCase))
+                ?? views.FirstOrDefault(v => string.Equals(v.GetCustomAttribute<Android.Runtime.RegisterAttribute>(false)?.Name, n, StringComparison.OrdinalIgnoreCase))
+                ?? views.FirstOrDefault(v => string.Equals(v.FullName, n, StringComparison.OrdinalIgnoreCase));
         }
 
         static Type[] SafeTypes(Assembly a)
