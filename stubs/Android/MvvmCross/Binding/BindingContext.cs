@@ -29,7 +29,6 @@ namespace MvvmCross.Binding.BindingContext
         event EventHandler DataContextChanged;
         void RegisterBinding(object target, IMvxUpdateableBinding binding);
         void ClearAllBindings();
-        void DelayBind(Action action);
     }
 
     public interface IMvxBindingContextOwner
@@ -41,7 +40,6 @@ namespace MvvmCross.Binding.BindingContext
     public class MvxBindingContext : IMvxBindingContext
     {
         readonly List<KeyValuePair<object, IMvxUpdateableBinding>> _bindings = new List<KeyValuePair<object, IMvxUpdateableBinding>>();
-        readonly List<Action> _delayed = new List<Action>();
         object _dataContext;
 
         public MvxBindingContext(object dataContext = null) { _dataContext = dataContext; }
@@ -56,12 +54,6 @@ namespace MvvmCross.Binding.BindingContext
                 if (ReferenceEquals(_dataContext, value)) return;
                 _dataContext = value;
                 foreach (var b in _bindings.ToArray()) b.Value.DataContext = value;
-                if (value != null && _delayed.Count > 0)
-                {
-                    var delayed = _delayed.ToArray();
-                    _delayed.Clear();
-                    foreach (var a in delayed) a();
-                }
                 DataContextChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -73,13 +65,6 @@ namespace MvvmCross.Binding.BindingContext
         {
             foreach (var b in _bindings) b.Value.Dispose();
             _bindings.Clear();
-        }
-
-        /// <summary>Runs now if there is a data context, else once one is set.</summary>
-        public void DelayBind(Action action)
-        {
-            if (_dataContext != null) action();
-            else _delayed.Add(action);
         }
 
         /// <summary>Binds `target` by an MvxBind text ("Text Name; Click Command") and registers the bindings.</summary>
@@ -243,7 +228,6 @@ namespace MvvmCross.Binding.BindingContext
         public MvxFluentBindingDescription<TTarget, TSource> OneWay() => Mode(MvxBindingMode.OneWay);
         public MvxFluentBindingDescription<TTarget, TSource> TwoWay() => Mode(MvxBindingMode.TwoWay);
         public MvxFluentBindingDescription<TTarget, TSource> OneTime() => Mode(MvxBindingMode.OneTime);
-        public MvxFluentBindingDescription<TTarget, TSource> OneWayToSource() => Mode(MvxBindingMode.OneWayToSource);
 
         /// <summary>Creates the binding on the owner's context, with its current data context.</summary>
         public void Apply()
@@ -295,8 +279,6 @@ namespace MvvmCross.Binding.BindingContext
             return description;
         }
 
-        public MvxFluentBindingDescription<TOwningTarget, TSource> Bind() => Bind(_owner);
-
         public void Apply()
         {
             foreach (var apply in _applies) apply();
@@ -318,10 +300,6 @@ namespace MvvmCross.Binding.BindingContext
         public static MvxFluentBindingDescription<TTarget> CreateBinding<TTarget>(this IMvxBindingContextOwner self, TTarget target)
             where TTarget : class
             => new MvxFluentBindingDescription<TTarget>(self, target);
-
-        public static void DelayBind(this IMvxBindingContextOwner self, Action action) => self.BindingContext.DelayBind(action);
-
-        public static void ClearAllBindings(this IMvxBindingContextOwner self) => self.BindingContext?.ClearAllBindings();
     }
 
     /// <summary>Turns v => v.A.B / vm => vm.Errors["K"] into "A.B" / "Errors[K]".</summary>

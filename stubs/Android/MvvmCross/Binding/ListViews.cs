@@ -117,8 +117,6 @@ namespace MvvmCross.Binding.Droid.Views
 
         public new ICommand ItemClick { get; set; }
 
-        public ICommand ItemLongClick { get; set; }
-
         void OnItemClick(object sender, ItemClickEventArgs e)
         {
             var item = Adapter.GetRawItem(e.Position);
@@ -175,8 +173,6 @@ namespace MvvmCross.Binding.Droid.Views
             }
         }
 
-        public ICommand HandleItemSelected { get; set; }
-
         void ShowSelectedItem()
         {
             var position = Adapter.GetPosition(_selectedItem);
@@ -189,7 +185,6 @@ namespace MvvmCross.Binding.Droid.Views
             if (Equals(item, _selectedItem)) return;
             _selectedItem = item;
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
-            if (HandleItemSelected != null && HandleItemSelected.CanExecute(item)) HandleItemSelected.Execute(item);
         }
 
         public override void LayoutRows()

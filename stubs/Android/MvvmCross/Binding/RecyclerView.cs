@@ -21,7 +21,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         IEnumerable ItemsSource { get; set; }
         int ItemTemplateId { get; set; }
         ICommand ItemClick { get; set; }
-        ICommand ItemLongClick { get; set; }
         object GetItem(int position);
     }
 
@@ -58,8 +57,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         public int ItemTemplateId { get => _itemTemplateId; set { _itemTemplateId = value; NotifyDataSetChanged(); } }
 
         public ICommand ItemClick { get; set; }
-
-        public ICommand ItemLongClick { get; set; }
 
         void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => NotifyDataSetChanged();
 
@@ -120,8 +117,6 @@ namespace MvvmCross.Droid.Support.V7.RecyclerView
         public int ItemTemplateId { get => Adapter.ItemTemplateId; set => Adapter.ItemTemplateId = value; }
 
         public ICommand ItemClick { get => Adapter?.ItemClick; set => Adapter.ItemClick = value; }
-
-        public ICommand ItemLongClick { get => Adapter?.ItemLongClick; set => Adapter.ItemLongClick = value; }
 
         public override void LayoutRows()
         {

@@ -1,6 +1,6 @@
 // Replacement for MvvmCross 5's binding source side and its description parser (stand-in, see README).
 // A source is a path ("A.B", "Errors[Key]", "." for the data context itself), a literal, or a call:
-// If(c, a, b), Not(x), Format("{0}", x), or a value converter by name: Name(path[, parameter]).
+// If(c, a, b), Not(x) (or !x), or a value converter by name: Name(path[, parameter]).
 // "Target Source, Converter=Name, ConverterParameter=x, Mode=TwoWay; Target2 Source2" is the layout form.
 using System;
 using System.Collections;
@@ -207,7 +207,7 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
         }
     }
 
-    /// <summary>If(cond, a[, b]), Not(x), Format(fmt, args...).</summary>
+    /// <summary>If(cond, a[, b]) and Not(x).</summary>
     public class MvxFunctionExpression : MvxSourceExpression
     {
         readonly string _name;
@@ -219,23 +219,14 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
             _args = args;
         }
 
-        public static bool IsFunction(string name) => name == "If" || name == "Not" || name == "Format";
+        public static bool IsFunction(string name) => name == "If" || name == "Not";
 
         public override object Evaluate(object context, MvxSourceWatch watch, Type targetType)
         {
-            switch (_name)
-            {
-                case "If":
-                    var condition = IsTrue(_args[0].Evaluate(context, watch, typeof(bool)));
-                    if (condition) return _args.Length > 1 ? _args[1].Evaluate(context, watch, targetType) : true;
-                    return _args.Length > 2 ? _args[2].Evaluate(context, watch, targetType) : null;
-                case "Not":
-                    return !IsTrue(_args[0].Evaluate(context, watch, typeof(bool)));
-                default:
-                    var format = _args[0].Evaluate(context, watch, typeof(string))?.ToString() ?? "";
-                    var values = _args.Skip(1).Select(a => a.Evaluate(context, watch, typeof(object))).ToArray();
-                    return string.Format(CultureInfo.CurrentUICulture, format, values);
-            }
+            if (_name == "Not") return !IsTrue(_args[0].Evaluate(context, watch, typeof(bool)));
+            var condition = IsTrue(_args[0].Evaluate(context, watch, typeof(bool)));
+            if (condition) return _args.Length > 1 ? _args[1].Evaluate(context, watch, targetType) : true;
+            return _args.Length > 2 ? _args[2].Evaluate(context, watch, targetType) : null;
         }
     }
 

@@ -1,4 +1,4 @@
-// Replacement for MvvmCross 5's Android views (stand-in, see README): MvxActivity, MvxAppCompatActivity(<TViewModel>),
+// Replacement for MvvmCross 5's Android views (stand-in, see README): MvxAppCompatActivity(<TViewModel>),
 // MvxSplashScreenAppCompatActivity, MvxFragment(<TViewModel>) (support v4) and IMvxFragmentView. An activity
 // ensures the setup, loads its view model in OnCreate (the instance the presenter passed with the intent, else
 // one built for its view-model type) and binds the layout SetContentView inflates. A fragment is given its view
@@ -80,7 +80,7 @@ namespace MvvmCross.Droid.Views
             => viewType.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IMvxView<>))?.GetGenericArguments()[0];
     }
 
-    /// <summary>What every Mvx activity does (MvxActivity and MvxAppCompatActivity share it).</summary>
+    /// <summary>What an Mvx activity does on create and resume.</summary>
     internal static class MvxActivityHelper
     {
         public static void OnCreate(Activity activity, IMvxAndroidView view)
@@ -97,58 +97,6 @@ namespace MvvmCross.Droid.Views
         {
             if (Mvx.TryResolve(out IMvxAndroidViewPresenter presenter) && presenter is MvxAndroidViewPresenter p)
                 p.OnActivityResumed(activity);
-        }
-    }
-
-    public class MvxActivity : Activity, IMvxAndroidView
-    {
-        IMvxViewModel _viewModel;
-
-        public MvxActivity() { BindingContext = new MvxAndroidBindingContext(this); }
-
-        protected MvxActivity(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : this() { }
-
-        public IMvxBindingContext BindingContext { get; set; }
-
-        public object DataContext { get => BindingContext.DataContext; set => BindingContext.DataContext = value; }
-
-        public IMvxViewModel ViewModel
-        {
-            get => _viewModel;
-            set
-            {
-                _viewModel = value;
-                DataContext = value;
-            }
-        }
-
-        protected override void OnCreate(Bundle bundle)
-        {
-            base.OnCreate(bundle);
-            MvxActivityHelper.OnCreate(this, this);
-        }
-
-        public override void SetContentView(int layoutResID) => SetContentView(MvxActivityHelper.Inflate(this, layoutResID));
-
-        protected override void OnResume()
-        {
-            base.OnResume();
-            MvxActivityHelper.OnResume(this);
-        }
-
-        protected override void OnDestroy()
-        {
-            BindingContext?.ClearAllBindings();
-            base.OnDestroy();
-        }
-    }
-
-    public class MvxActivity<TViewModel> : MvxActivity, IMvxView<TViewModel> where TViewModel : class, IMvxViewModel
-    {
-        public new TViewModel ViewModel
-        {
-            get => (TViewModel)base.ViewModel;
-            set => base.ViewModel = value;
         }
     }
 }
