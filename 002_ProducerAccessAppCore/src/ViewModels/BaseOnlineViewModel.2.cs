@@ -14,6 +14,11 @@ namespace ProducerAccessApp.Core.ViewModels
 	{
 		bool _initalizationComplete;
 
+		protected BaseOnlineViewModel()
+		{
+			CrossConnectivity.Current.ConnectivityChanged += (sender, e) => RaisePropertyChanged(nameof(Online));
+		}
+
 		/// <summary>
 		/// Read live on every access, not cached.
 		/// </summary>

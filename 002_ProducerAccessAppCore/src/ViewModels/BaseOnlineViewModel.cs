@@ -10,6 +10,12 @@ namespace ProducerAccessApp.Core.ViewModels
 	{
 		bool _initalizationComplete;
 
+		protected BaseOnlineViewModel()
+		{
+			// Online is read live, so its change is announced for the views bound to it.
+			CrossConnectivity.Current.ConnectivityChanged += (sender, e) => RaisePropertyChanged(nameof(Online));
+		}
+
 		/// <summary>
 		/// Read live on every access, so it reflects connectivity now rather than when the view
 		/// model was built.
