@@ -3,12 +3,19 @@
 // and shows what is open on the screen.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
 
 namespace Stubs.Device
 {
     public static class DeviceState
     {
         static bool _connected = true;
+
+        static DeviceState()
+        {
+            HttpClient.DefaultProxy = new Network();
+        }
 
         /// <summary>The app's own data folder (Android's files dir); the cache keeps its files here.</summary>
         public static string DataDirectory { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "producer-access-device");
@@ -34,6 +41,17 @@ namespace Stubs.Device
 
         /// <summary>Short messages (toasts) shown since the console last printed the screen.</summary>
         public static List<string> Messages { get; } = new List<string>();
+    }
+
+    /// <summary>
+    /// The phone's network: while it is offline, every request is sent to a closed local port and fails
+    /// as it would with no connection.
+    /// </summary>
+    class Network : IWebProxy
+    {
+        public ICredentials Credentials { get; set; }
+        public Uri GetProxy(Uri destination) => new Uri("http://127.0.0.1:9");
+        public bool IsBypassed(Uri host) => DeviceState.IsConnected;
     }
 
     public class DevicePosition
