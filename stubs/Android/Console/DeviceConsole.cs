@@ -74,7 +74,7 @@ namespace Stubs.Android
         {
             if (Find(id) is not TextView field) throw new ConsoleCommandException($"{id} is not a text field");
             if (!field.Enabled) return null;
-            return () => { field.RequestFocus(); field.Text = text ?? ""; };
+            return () => field.Text = text ?? "";
         });
 
         /// <summary>Pick an options-menu item of the top activity ("home": the action bar's home button).</summary>

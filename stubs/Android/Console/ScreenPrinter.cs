@@ -120,9 +120,6 @@ namespace Stubs.Android
                     if (Name(i.Id) != null && (i.ImageResource != 0 || i.HasOnClickListeners))
                         Line(sb, indent, $"{Label(i)} [image{(i.ImageResource != 0 ? " " + AppResources.GetName(i.ImageResource) : "")}{(i.ColorFilter is global::Android.Graphics.Color col ? " tint " + col : "")}]{(i.HasOnClickListeners ? " [tap]" : "")}");
                     return;
-                case ProgressBar p:
-                    Line(sb, indent, $"{Label(p)} [busy]");
-                    return;
             }
         }
 

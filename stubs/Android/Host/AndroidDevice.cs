@@ -20,10 +20,8 @@ namespace Stubs.Android
     {
         static readonly List<Activity> _stack = new List<Activity>();
         static readonly Dictionary<Type, Service> _services = new Dictionary<Type, Service>();
-        static readonly List<(IServiceConnection conn, Type type)> _bindings = new List<(IServiceConnection, Type)>();
         static readonly List<(PendingIntent intent, bool repeating)> _alarms = new List<(PendingIntent, bool)>();
         static readonly List<(int id, Notification n)> _notifications = new List<(int, Notification)>();
-        static readonly List<BroadcastReceiver> _receivers = new List<BroadcastReceiver>();
         static readonly Dictionary<string, Java.Lang.Object> _systemServices = new Dictionary<string, Java.Lang.Object>();
         static int _startId;
 
@@ -57,7 +55,7 @@ namespace Stubs.Android
             {
                 foreach (var a in Activities.Reverse()) DestroyNow(a);
                 foreach (var s in _services.Values.ToList()) { try { s.OnDestroy(); } catch (Exception e) { MainThread.ReportError(e); } }
-                _services.Clear(); _bindings.Clear(); _receivers.Clear();
+                _services.Clear();
             });
             lock (_alarms) _alarms.Clear();
             lock (_notifications) { _notifications.Clear(); RecentNotifications.Clear(); }
@@ -89,11 +87,6 @@ namespace Stubs.Android
 
         /// <summary>The [Activity(MainLauncher = true)] activity of the app.</summary>
         public static Type LauncherActivity => AppTypes<Activity>().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-
-        public static Type FindType(string className) =>
-            className == null || AppAssembly == null ? null : AppAssembly.GetTypes().FirstOrDefault(t => t.FullName == className
-                || t.GetCustomAttribute<ActivityAttribute>()?.Name == className || t.GetCustomAttribute<ServiceAttribute>()?.Name == className
-                || t.GetCustomAttribute<global::Android.Runtime.RegisterAttribute>()?.Name == className);
 
         public static string LabelOf(Type activityType)
         {
@@ -264,65 +257,15 @@ namespace Stubs.Android
 
         public static bool IsServiceRunning(Type type) => MainThread.Send(() => _services.ContainsKey(type));
 
-        internal static bool StopService(Intent intent)
-        {
-            var type = ResolveService(intent);
-            if (type == null) return false;
-            MainThread.Post(() => { if (_services.TryGetValue(type, out var s)) DestroyService(s); });
-            return true;
-        }
-
         internal static void StopService(Service service) => MainThread.Post(() => DestroyService(service));
 
         static void DestroyService(Service service)
         {
             if (!_services.TryGetValue(service.GetType(), out var s) || s != service) return;
-            if (_bindings.Any(b => b.type == service.GetType())) return;
             _services.Remove(service.GetType());
             if (service.ForegroundId != 0) CancelNotification(service.ForegroundId);
             service.OnDestroy();
         }
-
-        internal static bool BindService(Intent intent, IServiceConnection conn)
-        {
-            var type = ResolveService(intent);
-            if (type == null) return false;
-            MainThread.Post(() =>
-            {
-                var service = EnsureService(type);
-                _bindings.Add((conn, type));
-                conn.OnServiceConnected(new ComponentName(Application, type), service.OnBind(intent));
-            });
-            return true;
-        }
-
-        internal static void UnbindService(IServiceConnection conn) => MainThread.Post(() =>
-        {
-            var types = _bindings.Where(b => b.conn == conn).Select(b => b.type).ToList();
-            _bindings.RemoveAll(b => b.conn == conn);
-            foreach (var t in types)
-                if (_services.TryGetValue(t, out var s) && !_bindings.Any(b => b.type == t)) { s.OnUnbind(null); }
-        });
-
-        // ---- broadcasts
-
-        internal static void SendBroadcast(Context from, Intent intent) => MainThread.Post(() =>
-        {
-            var receivers = new List<BroadcastReceiver>();
-            if (intent.ComponentType != null && typeof(BroadcastReceiver).IsAssignableFrom(intent.ComponentType))
-                receivers.Add((BroadcastReceiver)Activator.CreateInstance(intent.ComponentType));
-            else if (intent.Action != null)
-            {
-                receivers.AddRange(AppTypes<BroadcastReceiver>().Where(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action)))
-                    .Select(t => (BroadcastReceiver)Activator.CreateInstance(t)));
-                receivers.AddRange(_receivers.Where(r => ReceiverFilters.TryGetValue(r, out var f) && f.Actions.Contains(intent.Action)));
-            }
-            foreach (var r in receivers) r.OnReceive(Application, intent);
-        });
-
-        static readonly Dictionary<BroadcastReceiver, IntentFilter> ReceiverFilters = new Dictionary<BroadcastReceiver, IntentFilter>();
-        internal static void RegisterReceiver(BroadcastReceiver r, IntentFilter f) { _receivers.Add(r); ReceiverFilters[r] = f; }
-        internal static void UnregisterReceiver(BroadcastReceiver r) { _receivers.Remove(r); ReceiverFilters.Remove(r); }
 
         // ---- alarms
 
@@ -364,7 +307,6 @@ namespace Stubs.Android
         }
 
         internal static void CancelNotification(int id) { lock (_notifications) _notifications.RemoveAll(x => x.id == id); }
-        internal static void CancelAllNotifications() { lock (_notifications) _notifications.Clear(); }
 
         /// <summary>Tap the newest notification that has a content intent: sends it, and removes it when auto-cancel.</summary>
         public static bool OpenNotification()
@@ -378,10 +320,5 @@ namespace Stubs.Android
         }
 
         public static void AddSnackbar(string text) { lock (RecentSnackbars) RecentSnackbars.Add(text); }
-    }
-
-    public class ActivityNotFoundException : Java.Lang.RuntimeException
-    {
-        public ActivityNotFoundException(string message) : base(message) { }
     }
 }

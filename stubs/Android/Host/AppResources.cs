@@ -45,10 +45,6 @@ namespace Stubs.Android
             _byId.Clear(); _ids.Clear(); _values.Clear(); _arrays.Clear(); _files.Clear(); _xmlCache.Clear();
             AddIds(typeof(global::Android.Resource), true);
             _values[("integer", "android:config_short_anim_time")] = "200";
-            _values[("integer", "android:config_medium_anim_time")] = "400";
-            _values[("integer", "android:config_long_anim_time")] = "500";
-            foreach (var (n, v) in new[] { ("ok", "OK"), ("cancel", "Cancel"), ("yes", "Yes"), ("no", "No") })
-                _values[("string", "android:" + n)] = v;
         }
 
         /// <summary>Load the app's ids and resources; folder defaults to `Resources` next to the assembly.</summary>
@@ -282,8 +278,6 @@ namespace Stubs.Android
             return int.Parse(Value("integer", name) ?? throw new global::Android.Content.Res.Resources.NotFoundException("Integer resource " + name));
         }
 
-        public static bool GetBoolean(int id) => Value("bool", NameOf(id, "bool")) == "true";
-
         // ---- files
 
         /// <summary>The root element of a layout, menu or other XML resource file.</summary>
@@ -318,60 +312,27 @@ namespace Android
         public sealed class Layout
         {
             public const int SimpleListItem1 = 0x01090003;
-            public const int SimpleListItem2 = 0x01090004;
             public const int SimpleSpinnerItem = 0x01090008;
             public const int SimpleSpinnerDropDownItem = 0x01090009;
-            public const int SimpleListItemSingleChoice = 0x01090010;
         }
 
         public sealed class Id
         {
             public const int Content = 0x01020002;
-            public const int Empty = 0x01020004;
-            public const int Icon = 0x01020006;
-            public const int List = 0x0102000a;
             public const int Text1 = 0x01020014;
-            public const int Text2 = 0x01020015;
-            public const int Title = 0x01020016;
             public const int Home = 0x0102002c;
             public const int Message = 0x0102000b;
             public const int Button1 = 0x01020019;
-            public const int Button2 = 0x0102001a;
         }
 
         public sealed class Integer
         {
             public const int ConfigShortAnimTime = 0x010e0000;
-            public const int ConfigMediumAnimTime = 0x010e0001;
-            public const int ConfigLongAnimTime = 0x010e0002;
         }
 
         public sealed class Attribute
         {
             public const int ListDivider = 0x01010214;
-            public const int SelectableItemBackground = 0x0101030e;
-            public const int ActionBarSize = 0x010102eb;
-        }
-
-        public sealed class String
-        {
-            public const int Ok = 0x0104000a;
-            public const int Cancel = 0x01040000;
-            public const int Yes = 0x01040013;
-            public const int No = 0x01040009;
-        }
-
-        public sealed class Color
-        {
-            public const int White = 0x0106000b;
-            public const int Black = 0x0106000c;
-            public const int Transparent = 0x0106000d;
-        }
-
-        public sealed class Drawable
-        {
-            public const int IcDialogAlert = 0x01080027;
-            public const int IcMenuSave = 0x01080054;
         }
     }
 }
@@ -391,51 +352,16 @@ namespace Android.Content.Res
 
         public string GetString(int id) => AppResources.GetString(id);
         public string GetString(int id, params object[] formatArgs) => Stubs.Android.JavaFormat.Format(AppResources.GetString(id), formatArgs);
-        public Java.Lang.ICharSequence GetTextFormatted(int id) => new Java.Lang.String(AppResources.GetString(id));
-        public string GetText(int id) => AppResources.GetString(id);
         public string[] GetStringArray(int id) => AppResources.GetStringArray(id);
-        public string[] GetTextArray(int id) => AppResources.GetStringArray(id);
         public Android.Graphics.Color GetColor(int id) => new Android.Graphics.Color(AppResources.GetColor(id));
-        public Android.Graphics.Color GetColor(int id, Theme theme) => GetColor(id);
         public int GetInteger(int id) => AppResources.GetInteger(id);
-        public bool GetBoolean(int id) => AppResources.GetBoolean(id);
-        public float GetDimension(int id) => 0;
-        public int GetDimensionPixelSize(int id) => 0;
-        public Android.Graphics.Drawables.Drawable GetDrawable(int id) => new Android.Graphics.Drawables.ResourceDrawable(id);
-        public Android.Graphics.Drawables.Drawable GetDrawable(int id, Theme theme) => GetDrawable(id);
-        public string GetResourceEntryName(int id) => AppResources.GetName(id);
-        public string GetResourceName(int id) => AppResources.GetTypeName(id) + "/" + AppResources.GetName(id);
-        public int GetIdentifier(string name, string defType, string defPackage) => AppResources.GetId(defType, name);
-        public Configuration Configuration { get; } = new Configuration();
-        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
-
-        public class Theme : Java.Lang.Object { }
     }
-
-    public class Configuration : Java.Lang.Object
-    {
-        public Orientation Orientation { get; set; } = Orientation.Portrait;
-    }
-
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
 
     /// <summary>Styled attributes; the stand-in has no themes, so a drawable is a plain placeholder.</summary>
     public class TypedArray : Java.Lang.Object
     {
         public Android.Graphics.Drawables.Drawable GetDrawable(int index) => new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Gray);
-        public Android.Graphics.Color GetColor(int index, int defValue) => new Android.Graphics.Color(defValue);
-        public bool GetBoolean(int index, bool defValue) => defValue;
-        public int GetInt(int index, int defValue) => defValue;
-        public int GetDimensionPixelSize(int index, int defValue) => defValue;
-        public string GetString(int index) => null;
         public void Recycle() { }
-    }
-
-    public class ColorStateList : Java.Lang.Object
-    {
-        public ColorStateList(int color) { DefaultColor = color; }
-        public int DefaultColor { get; }
-        public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList(color.ToArgb());
     }
 }
 

@@ -16,9 +16,7 @@ namespace Android.Support.V4.App
     public class FragmentActivity : Android.App.Activity
     {
         public FragmentActivity() { }
-        protected FragmentActivity(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
         public FragmentManager SupportFragmentManager => Fragments;
-        public virtual void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
     }
 
     /// <summary>A support fragment; its FragmentManager moves it through the lifecycle with its activity.</summary>
@@ -34,38 +32,19 @@ namespace Android.Support.V4.App
         public FragmentActivity Activity { get; internal set; }
         public Context Context => Activity;
         public FragmentManager FragmentManager { get; internal set; }
-        public FragmentManager ChildFragmentManager => FragmentManager;
         public Bundle Arguments { get; set; }
         public View View { get; internal set; }
         public string Tag { get; internal set; }
         public int Id { get; internal set; }
         public bool RetainInstance { get; set; }
         public bool HasOptionsMenu { get => _hasOptionsMenu; set { _hasOptionsMenu = value; Activity?.InvalidateOptionsMenu(); } }
-        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
-        public bool MenuVisibility { get; private set; } = true;
-        public virtual void SetMenuVisibility(bool menuVisible) => MenuVisibility = menuVisible;
-        public virtual bool UserVisibleHint { get; set; } = true;
         public bool IsAdded { get; internal set; }
         public bool IsHidden { get; internal set; }
         public bool IsRemoving { get; internal set; }
-        public bool IsDetached => false;
-        public bool IsResumed => State == FragmentManager.ResumedState;
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsShown;
         public Android.Content.Res.Resources Resources => Activity?.Resources ?? Android.Content.Res.Resources.System;
-        public LayoutInflater LayoutInflater => new LayoutInflater(Activity);
         public string GetString(int resId) => AppResources.GetString(resId);
         public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
-        public void StartActivity(Intent intent) => Activity.StartActivity(intent);
-
-        public static Fragment Instantiate(Context context, string fname) => Instantiate(context, fname, null);
-        public static Fragment Instantiate(Context context, string fname, Bundle args)
-        {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(fname)).FirstOrDefault(t => t != null)
-                       ?? throw new Java.Lang.IllegalStateException("Unable to instantiate fragment " + fname);
-            var f = (Fragment)Activator.CreateInstance(type);
-            f.Arguments = args;
-            return f;
-        }
 
         public virtual void OnAttach(Context context) { }
         public virtual void OnAttach(Android.App.Activity activity) { }
@@ -73,7 +52,6 @@ namespace Android.Support.V4.App
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
-        public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
@@ -82,17 +60,9 @@ namespace Android.Support.V4.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnHiddenChanged(bool hidden) { }
-        public virtual void OnSaveInstanceState(Bundle outState) { }
-        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
-        public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-    }
-
-    public class DialogFragment : Fragment
-    {
-        public virtual void Dismiss() => FragmentManager?.BeginTransaction().Remove(this).CommitAllowingStateLoss();
     }
 
     /// <summary>
@@ -116,18 +86,11 @@ namespace Android.Support.V4.App
         internal FragmentManager(Android.App.Activity activity) { _activity = activity; _host = activity as FragmentActivity; }
 
         public interface IBackStackEntry { int Id { get; } string Name { get; } }
-        public interface IOnBackStackChangedListener { void OnBackStackChanged(); }
-
-        readonly List<IOnBackStackChangedListener> _listeners = new List<IOnBackStackChangedListener>();
-        public void AddOnBackStackChangedListener(IOnBackStackChangedListener listener) => _listeners.Add(listener);
-        public void RemoveOnBackStackChangedListener(IOnBackStackChangedListener listener) => _listeners.Remove(listener);
-        public event EventHandler BackStackChanged;
 
         public FragmentTransaction BeginTransaction() => new BackStackRecord(this);
         public int BackStackEntryCount => _backStack.Count;
         public IBackStackEntry GetBackStackEntryAt(int index) => _backStack[index];
         public IList<Fragment> Fragments => _added.ToList();
-        public bool IsDestroyed => _state == 0 && _activity.IsDestroyed;
 
         public Fragment FindFragmentById(int id) =>
             Enumerable.Reverse(_added).FirstOrDefault(f => f.Id == id) ?? AllKnown().LastOrDefault(f => f.Id == id);
@@ -175,11 +138,7 @@ namespace Android.Support.V4.App
         public void PopBackStack() => Enqueue(() => PopTo(null, -1, 0));
         public void PopBackStack(string name, int flags) => Enqueue(() => PopTo(name, -1, flags));
         public void PopBackStack(int id, int flags) => Enqueue(() => PopTo(null, id, flags));
-        public void PopBackStack(string name, Android.App.PopBackStackFlags flags) => PopBackStack(name, (int)flags);
-        public void PopBackStack(int id, Android.App.PopBackStackFlags flags) => PopBackStack(id, (int)flags);
         public bool PopBackStackImmediate() { ExecutePendingTransactions(); return PopTo(null, -1, 0); }
-        public bool PopBackStackImmediate(string name, int flags) { ExecutePendingTransactions(); return PopTo(name, -1, flags); }
-        public bool PopBackStackImmediate(int id, int flags) { ExecutePendingTransactions(); return PopTo(null, id, flags); }
 
         /// <summary>Android's rule: no name and no id pops the top (or, inclusive, everything); else pops down to
         /// the newest entry with that name or id, which goes too when inclusive.</summary>
@@ -250,8 +209,6 @@ namespace Android.Support.V4.App
         void Changed()
         {
             _activity.InvalidateOptionsMenu();
-            foreach (var l in _listeners.ToList()) l.OnBackStackChanged();
-            BackStackChanged?.Invoke(this, EventArgs.Empty);
         }
 
         void AddFragment(Fragment f, int containerId, string tag)
@@ -318,7 +275,6 @@ namespace Android.Support.V4.App
                             f.OnViewCreated(view, null);
                         }
                         f.OnActivityCreated(null);
-                        f.OnViewStateRestored(null);
                         break;
                     case ActivityCreated: f.OnStart(); break;
                     case StartedState: f.OnResume(); break;
@@ -349,7 +305,7 @@ namespace Android.Support.V4.App
 
         // ---- options menu
 
-        IEnumerable<Fragment> MenuFragments => _added.Where(f => f.HasOptionsMenu && f.MenuVisibility && !f.IsHidden && f.State >= ActivityCreated).ToList();
+        IEnumerable<Fragment> MenuFragments => _added.Where(f => f.HasOptionsMenu && !f.IsHidden && f.State >= ActivityCreated).ToList();
 
         internal void DispatchCreateOptionsMenu(IMenu menu, MenuInflater inflater) { foreach (var f in MenuFragments) f.OnCreateOptionsMenu(menu, inflater); }
         internal void DispatchPrepareOptionsMenu(IMenu menu) { foreach (var f in MenuFragments) f.OnPrepareOptionsMenu(menu); }
@@ -376,14 +332,12 @@ namespace Android.Support.V4.App
             FragmentTransaction Add(OpKind kind, int containerId, Fragment f, string tag) { Ops.Add(new Op { Kind = kind, ContainerId = containerId, Fragment = f, Tag = tag }); return this; }
             public override FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(OpKind.Add, containerViewId, fragment, null);
             public override FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Add(OpKind.Add, containerViewId, fragment, tag);
-            public override FragmentTransaction Add(Fragment fragment, string tag) => Add(OpKind.Add, 0, fragment, tag);
             public override FragmentTransaction Replace(int containerViewId, Fragment fragment) => Add(OpKind.Replace, containerViewId, fragment, null);
             public override FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag) => Add(OpKind.Replace, containerViewId, fragment, tag);
             public override FragmentTransaction Remove(Fragment fragment) => Add(OpKind.Remove, 0, fragment, null);
             public override FragmentTransaction Hide(Fragment fragment) => Add(OpKind.Hide, 0, fragment, null);
             public override FragmentTransaction Show(Fragment fragment) => Add(OpKind.Show, 0, fragment, null);
             public override FragmentTransaction AddToBackStack(string name) { AddToBackStackRequested = true; Name = name; return this; }
-            public override bool IsEmpty => Ops.Count == 0;
             int Go(bool now)
             {
                 if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
@@ -393,57 +347,38 @@ namespace Android.Support.V4.App
             public override int Commit() => Go(false);
             public override int CommitAllowingStateLoss() => Go(false);
             public override void CommitNow() => Go(true);
-            public override void CommitNowAllowingStateLoss() => Go(true);
         }
     }
 
     public abstract class FragmentTransaction : Java.Lang.Object
     {
-        public const int TransitFragmentOpen = 4097, TransitFragmentClose = 8194, TransitFragmentFade = 4099, TransitNone = 0;
         public abstract FragmentTransaction Add(int containerViewId, Fragment fragment);
         public abstract FragmentTransaction Add(int containerViewId, Fragment fragment, string tag);
-        public abstract FragmentTransaction Add(Fragment fragment, string tag);
         public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment);
         public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag);
         public abstract FragmentTransaction Remove(Fragment fragment);
         public abstract FragmentTransaction Hide(Fragment fragment);
         public abstract FragmentTransaction Show(Fragment fragment);
         public abstract FragmentTransaction AddToBackStack(string name);
-        public abstract bool IsEmpty { get; }
-        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetTransition(int transit) => this;
-        public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
-        public FragmentTransaction DisallowAddToBackStack() => this;
         public abstract int Commit();
         public abstract int CommitAllowingStateLoss();
         public abstract void CommitNow();
-        public abstract void CommitNowAllowingStateLoss();
     }
 
     public class NotificationCompat
     {
-        public const int PriorityDefault = 0, PriorityHigh = 1, PriorityMax = 2, PriorityLow = -1;
-        public const int DefaultAll = -1, DefaultSound = 1;
 
         public class Builder : Java.Lang.Object
         {
             readonly Android.App.Notification _n = new Android.App.Notification();
             public Builder(Context context) { }
-            public Builder(Context context, string channelId) { }
             public Builder SetContentTitle(string title) { _n.ContentTitle = title; return this; }
             public Builder SetContentText(string text) { _n.ContentText = text; return this; }
             public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
             public Builder SetAutoCancel(bool autoCancel) { _n.AutoCancel = autoCancel; return this; }
-            public Builder SetOngoing(bool ongoing) { _n.Ongoing = ongoing; return this; }
             public Builder SetContentIntent(Android.App.PendingIntent intent) { _n.ContentIntent = intent; return this; }
             public Builder SetSound(Android.Net.Uri sound) => this;
-            public Builder SetVibrate(long[] pattern) => this;
-            public Builder SetPriority(int pri) => this;
-            public Builder SetDefaults(int defaults) => this;
-            public Builder SetChannelId(string channelId) => this;
-            public Builder SetColor(int argb) => this;
-            public Builder SetLargeIcon(Android.Graphics.Bitmap icon) => this;
             public Builder SetStyle(Style style) { if (style is BigTextStyle b) _n.BigText = b.Text; return this; }
             public Android.App.Notification Build() => _n;
         }
@@ -455,18 +390,9 @@ namespace Android.Support.V4.App
             internal string Text;
             public BigTextStyle() { }
             public BigTextStyle BigText(string cs) { Text = cs; return this; }
-            public BigTextStyle SetBigContentTitle(string title) => this;
         }
     }
 
-    public class NotificationManagerCompat : Java.Lang.Object
-    {
-        public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat();
-        public void Notify(int id, Android.App.Notification notification) => AndroidDevice.Notify(id, notification);
-        public void Notify(string tag, int id, Android.App.Notification notification) => AndroidDevice.Notify(id, notification);
-        public void Cancel(int id) => AndroidDevice.CancelNotification(id);
-        public void CancelAll() => AndroidDevice.CancelAllNotifications();
-    }
 }
 
 namespace Android.Support.V4.Content
@@ -474,7 +400,5 @@ namespace Android.Support.V4.Content
     public static class ContextCompat
     {
         public static int GetColor(Context context, int id) => AppResources.GetColor(id);
-        public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => new Android.Graphics.Drawables.ResourceDrawable(id);
-        public static void StartForegroundService(Context context, Intent intent) => context.StartService(intent);
     }
 }

@@ -42,25 +42,7 @@ namespace Java.Lang
         public override int GetHashCode() => _s.GetHashCode();
     }
 
-    public interface IRunnable : IJavaObject
-    {
-        void Run();
-    }
-
-    public class Runnable : Object, IRunnable
-    {
-        readonly Action _action;
-        public Runnable(Action action) { _action = action; }
-        public virtual void Run() => _action?.Invoke();
-    }
-
-    public class Throwable : System.Exception
-    {
-        public Throwable() { }
-        public Throwable(string message) : base(message) { }
-    }
-
-    public class Exception : Throwable
+    public class Exception : System.Exception
     {
         public Exception() { }
         public Exception(string message) : base(message) { }
@@ -88,12 +70,8 @@ namespace Java.IO
     public class File : Java.Lang.Object
     {
         public File(string path) { AbsolutePath = path; }
-        public File(File parent, string name) { AbsolutePath = System.IO.Path.Combine(parent.AbsolutePath, name); }
         public string AbsolutePath { get; }
         public string Path => AbsolutePath;
-        public string Name => System.IO.Path.GetFileName(AbsolutePath);
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
-        public bool Mkdirs() { System.IO.Directory.CreateDirectory(AbsolutePath); return true; }
         public override string ToString() => AbsolutePath;
     }
 }
@@ -103,33 +81,19 @@ namespace Android.Runtime
     public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
 
     /// <summary>The Java name a class is known by; the layout inflater finds custom views by it.</summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property | AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Class)]
     public sealed class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name) { Name = name; }
-        public RegisterAttribute(string name, string signature, string connector) { Name = name; }
         public string Name { get; }
-        public bool DoNotGenerateAcw { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers { get; set; }
-        public bool Conditional { get; set; }
-    }
-
     public static class ResourceIdManager
     {
         /// <summary>On Android this fixes library ids up at run time; here the ids are already final.</summary>
         public static void UpdateIdValues() { }
-    }
-
-    public static class JavaObjectExtensions
-    {
-        public static T JavaCast<T>(this Java.Lang.IJavaObject instance) where T : class => instance as T;
     }
 }

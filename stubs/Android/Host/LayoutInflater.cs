@@ -18,7 +18,7 @@
 // The engine can as well walk the returned tree (View.Descendants()) and read each view's Attributes.
 //
 // Framework layouts Android.Resource.Layout.SimpleSpinnerItem, SimpleSpinnerDropDownItem and SimpleListItem1
-// are a TextView with id Android.Resource.Id.Text1; SimpleListItem2 a LinearLayout with Text1 and Text2.
+// are a TextView with id Android.Resource.Id.Text1.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -194,13 +194,7 @@ namespace Android.Views
                 case Android.Resource.Layout.SimpleSpinnerItem:
                 case Android.Resource.Layout.SimpleSpinnerDropDownItem:
                 case Android.Resource.Layout.SimpleListItem1:
-                case Android.Resource.Layout.SimpleListItemSingleChoice:
                     return new Android.Widget.TextView(Context) { Id = Android.Resource.Id.Text1 };
-                case Android.Resource.Layout.SimpleListItem2:
-                    var two = new Android.Widget.LinearLayout(Context);
-                    two.AddView(new Android.Widget.TextView(Context) { Id = Android.Resource.Id.Text1 });
-                    two.AddView(new Android.Widget.TextView(Context) { Id = Android.Resource.Id.Text2 });
-                    return two;
             }
             return null;
         }

@@ -48,11 +48,6 @@ namespace Stubs.Android
             lock (_lock) { _delayed.Add(entry); Monitor.PulseAll(_lock); }
         }
 
-        public static void RemoveCallbacks(Action action)
-        {
-            lock (_lock) _delayed.RemoveAll(d => d.action == action);
-        }
-
         /// <summary>Run on the UI thread and wait for it (inline when already there); exceptions reach the caller.</summary>
         public static T Send<T>(Func<T> func)
         {
@@ -182,9 +177,6 @@ namespace Android.OS
     {
         Looper() { }
         public static Looper MainLooper { get; } = new Looper();
-        public static Looper MyLooper() => MainThread.IsMainThread ? MainLooper : null;
-        public static void Prepare() { }
-        public Java.Lang.Thread Thread => null;
     }
 
     /// <summary>Every handler posts to the one main thread.</summary>
@@ -193,86 +185,39 @@ namespace Android.OS
         public Handler() { }
         public Handler(Looper looper) { }
         public bool Post(Action action) { MainThread.Post(action); return true; }
-        public bool Post(Java.Lang.IRunnable r) { MainThread.Post(r.Run); return true; }
         public bool PostDelayed(Action action, long delayMillis) { MainThread.PostDelayed(action, delayMillis); return true; }
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) { MainThread.PostDelayed(r.Run, delayMillis); return true; }
-        public void RemoveCallbacks(Action action) => MainThread.RemoveCallbacks(action);
-        public Looper Looper => Looper.MainLooper;
     }
 
     public static class SystemClock
     {
         public static long ElapsedRealtime() => Environment.TickCount64;
-        public static long UptimeMillis() => Environment.TickCount64;
     }
 
     public interface IBinder : Java.Lang.IJavaObject { }
 
     public class Binder : Java.Lang.Object, IBinder { }
 
-    public interface IParcelable : Java.Lang.IJavaObject { }
-
-    public static class Build
-    {
-        public static class VERSION
-        {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.O;
-            public static string Release => "8.0";
-        }
-        public static string Model => "Stand-in";
-        public static string Manufacturer => "Stand-in";
-    }
-
-    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28 }
-
-    /// <summary>A key/value bag (string, int, bool, long, double, bundle, string lists...).</summary>
+    /// <summary>A key/value bag (strings, ints, booleans).</summary>
     public class Bundle : Java.Lang.Object
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
         public Bundle() { }
-        public Bundle(Bundle other) { if (other != null) foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
+        public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
         public ICollection<string> KeySet() => new List<string>(_values.Keys);
         public bool ContainsKey(string key) => _values.ContainsKey(key);
         public bool IsEmpty => _values.Count == 0;
-        public int Size() => _values.Count;
         public void Remove(string key) => _values.Remove(key);
-        public void Clear() => _values.Clear();
         public void PutAll(Bundle other) { foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
 
-        public object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
         T Read<T>(string key, T fallback) => _values.TryGetValue(key, out var v) && v is T t ? t : fallback;
 
         public void PutString(string key, string value) => _values[key] = value;
         public string GetString(string key) => Read<string>(key, null);
-        public string GetString(string key, string defaultValue) => Read(key, defaultValue);
         public void PutInt(string key, int value) => _values[key] = value;
-        public int GetInt(string key) => Read(key, 0);
         public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
-        public void PutLong(string key, long value) => _values[key] = value;
-        public long GetLong(string key) => Read(key, 0L);
-        public long GetLong(string key, long defaultValue) => Read(key, defaultValue);
         public void PutBoolean(string key, bool value) => _values[key] = value;
-        public bool GetBoolean(string key) => Read(key, false);
         public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
-        public void PutDouble(string key, double value) => _values[key] = value;
-        public double GetDouble(string key) => Read(key, 0d);
-        public void PutFloat(string key, float value) => _values[key] = value;
-        public float GetFloat(string key) => Read(key, 0f);
-        public void PutBundle(string key, Bundle value) => _values[key] = value;
-        public Bundle GetBundle(string key) => Read<Bundle>(key, null);
-        public void PutStringArrayList(string key, IList<string> value) => _values[key] = value;
-        public IList<string> GetStringArrayList(string key) => Read<IList<string>>(key, null);
-        public void PutStringArray(string key, string[] value) => _values[key] = value;
-        public string[] GetStringArray(string key) => Read<string[]>(key, null);
-        public void PutParcelable(string key, IParcelable value) => _values[key] = value;
-        public IParcelable GetParcelable(string key) => Read<IParcelable>(key, null);
-        public void PutSerializable(string key, object value) => _values[key] = value;
     }
-}
-
-namespace Java.Lang
-{
-    public class Thread : Object { }
 }

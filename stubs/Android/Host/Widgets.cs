@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Text;
 using Android.Util;
 using Android.Views;
-using Android.Views.InputMethods;
 using Stubs.Android;
 
 namespace Android.Widget
@@ -23,8 +22,6 @@ namespace Android.Widget
 
         public TextView(Context context) : base(context) { }
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected TextView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         protected override void ApplyAttributes(IAttributeSet attrs)
@@ -37,38 +34,21 @@ namespace Android.Widget
             var color = attrs.GetAttributeValue(null, "textColor");
             if (color != null && color.StartsWith("#")) CurrentTextColor = AppResources.ParseColor(color);
             else if (color != null && AppResources.ResolveId(color) is int cid && cid != 0 && AppResources.GetTypeName(cid) == "color") CurrentTextColor = AppResources.GetColor(cid);
-            var inputType = attrs.GetAttributeValue(null, "inputType");
-            if (inputType != null && inputType.Contains("assword")) InputType = InputTypes.ClassText | InputTypes.TextVariationPassword;
         }
 
         /// <summary>The text; setting it tells the watchers and the TextChanged/AfterTextChanged handlers.</summary>
         public virtual string Text { get => _text; set => ChangeText(0, _text.Length, value ?? ""); }
-        public Java.Lang.ICharSequence TextFormatted { get => new Java.Lang.String(_text); set => Text = value?.ToString(); }
-        public void SetText(string text, BufferType type) => Text = text;
         public void SetText(int resId) => Text = AppResources.GetString(resId);
-        public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
         public string Hint { get; set; }
-        public void SetHint(int resId) => Hint = AppResources.GetString(resId);
         public string Error { get; set; }
-        public void SetError(string error, Android.Graphics.Drawables.Drawable icon) => Error = error;
         public int Length() => _text.Length;
-        public InputTypes InputType { get; set; } = InputTypes.ClassText;
-        public GravityFlags Gravity { get; set; }
-        public float TextSize { get; set; } = 14;
-        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
-        public void SetTypeface(Android.Graphics.Typeface tf, Android.Graphics.TypefaceStyle style) { }
         public int CurrentTextColor { get; private set; } = unchecked((int)0xFF000000);
         public void SetTextColor(Android.Graphics.Color color) => CurrentTextColor = color.ToArgb();
-        public void SetTextColor(Android.Content.Res.ColorStateList colors) => CurrentTextColor = colors.DefaultColor;
-        public void SetTextAppearance(Context context, int resId) { }
-        public void SetTextAppearance(int resId) { }
-        public ImeAction ImeOptions { get; set; }
         public int SelectionStart => _selStart;
         public int SelectionEnd => _selEnd;
 
         /// <summary>The editable text (the watchers see this one).</summary>
         public IEditable EditableText => _editable ??= new EditableImpl(this);
-        public IEditable Editable => EditableText;
 
         public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
         public void RemoveTextChangedListener(ITextWatcher watcher) => _watchers.Remove(watcher);
@@ -76,15 +56,6 @@ namespace Android.Widget
         public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-        public event EventHandler<EditorActionEventArgs> EditorAction;
-
-        /// <summary>The keyboard's action key (Done, Go...) pressed in this field.</summary>
-        public bool OnEditorAction(ImeAction action)
-        {
-            var e = new EditorActionEventArgs(action);
-            EditorAction?.Invoke(this, e);
-            return e.Handled;
-        }
 
         internal void ChangeText(int start, int end, string replacement)
         {
@@ -111,15 +82,6 @@ namespace Android.Widget
 
         protected virtual void OnSelectionChanged(int selStart, int selEnd) { }
 
-        public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
-
-        public class EditorActionEventArgs : EventArgs
-        {
-            public EditorActionEventArgs(ImeAction actionId) { ActionId = actionId; }
-            public ImeAction ActionId { get; }
-            public bool Handled { get; set; } = true;
-        }
-
         sealed class EditableImpl : SpannableStringBuilder
         {
             readonly TextView _owner;
@@ -131,21 +93,14 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { Focusable = true; }
+        public EditText(Context context) : base(context) { }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected EditText(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public void SetSelection(int index) => SetSelectionInternal(index, index);
         public void SetSelection(int start, int stop) => SetSelectionInternal(start, stop);
-        public void SelectAll() => SetSelectionInternal(0, Length());
-    }
-
-    public class AutoCompleteTextView : EditText
-    {
-        public AutoCompleteTextView(Context context) : base(context) { }
-        public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class Button : TextView
@@ -178,24 +133,18 @@ namespace Android.Widget
                 if (_checked == value) return;
                 _checked = value;
                 CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
-                _listener?.OnCheckedChanged(this, value);
             }
         }
 
-        public void Toggle() => Checked = !Checked;
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-        IOnCheckedChangeListener _listener;
-        public void SetOnCheckedChangeListener(IOnCheckedChangeListener listener) => _listener = listener;
 
         /// <summary>A tap toggles, then calls the click handlers.</summary>
         public override bool PerformClick()
         {
-            Toggle();
+            Checked = !Checked;
             base.PerformClick();
             return true;
         }
-
-        public interface IOnCheckedChangeListener { void OnCheckedChanged(CompoundButton buttonView, bool isChecked); }
 
         public class CheckedChangeEventArgs : EventArgs
         {
@@ -211,31 +160,10 @@ namespace Android.Widget
         protected CheckBox(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context) { }
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected Switch(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    }
-
-    public class ToggleButton : CompoundButton
-    {
-        public ToggleButton(Context context) : base(context) { }
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class RadioButton : CompoundButton
-    {
-        public RadioButton(Context context) : base(context) { }
-        public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public override bool PerformClick() { if (!Checked) Checked = true; return true; }
-    }
-
     public class ImageView : View
     {
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected ImageView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         protected override void ApplyAttributes(IAttributeSet attrs)
@@ -251,57 +179,22 @@ namespace Android.Widget
         public Android.Graphics.Color? ColorFilter { get; private set; }
         public void SetImageResource(int resId) { ImageResource = resId; Drawable = new Android.Graphics.Drawables.ResourceDrawable(resId); }
         public void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) { Drawable = drawable; ImageResource = (drawable as Android.Graphics.Drawables.ResourceDrawable)?.ResourceId ?? 0; }
-        public void SetImageBitmap(Android.Graphics.Bitmap bm) { Drawable = null; ImageResource = 0; }
         public void SetColorFilter(Android.Graphics.Color color) => ColorFilter = color;
-        public void SetColorFilter(Android.Graphics.Color color, Android.Graphics.PorterDuff.Mode mode) => ColorFilter = color;
         public void ClearColorFilter() => ColorFilter = null;
-        public void SetScaleType(ScaleType scaleType) { }
-
-        public enum ScaleType { Center, CenterCrop, CenterInside, FitCenter, FitXy }
-    }
-
-    public class ImageButton : ImageView
-    {
-        public ImageButton(Context context) : base(context) { Clickable = true; }
-        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
-    }
-
-    public class ProgressBar : View
-    {
-        public ProgressBar(Context context) : base(context) { }
-        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-        public bool Indeterminate { get; set; } = true;
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
-    }
-
-    public class Space : View
-    {
-        public Space(Context context) : base(context) { }
-        public Space(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class FrameLayout : ViewGroup
     {
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected FrameLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public new class LayoutParams : MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
-            public GravityFlags Gravity { get; set; }
-        }
     }
 
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected LinearLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         protected override void ApplyAttributes(IAttributeSet attrs)
@@ -312,54 +205,6 @@ namespace Android.Widget
 
         public Orientation Orientation { get; set; } = Orientation.Horizontal;
 
-        public new class LayoutParams : MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
-            public float Weight { get; set; }
-            public GravityFlags Gravity { get; set; }
-        }
-    }
-
-    public class RelativeLayout : ViewGroup
-    {
-        public RelativeLayout(Context context) : base(context) { }
-        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
-    }
-
-    public class TableLayout : LinearLayout
-    {
-        public TableLayout(Context context) : base(context) { }
-        public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class TableRow : LinearLayout
-    {
-        public TableRow(Context context) : base(context) { }
-        public TableRow(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class GridLayout : ViewGroup
-    {
-        public GridLayout(Context context) : base(context) { }
-        public GridLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void ScrollTo(int x, int y) { }
-        public bool FullScroll(FocusSearchDirection direction) => true;
-    }
-
-    public enum FocusSearchDirection { Up = 33, Down = 130 }
-
-    public class HorizontalScrollView : FrameLayout
-    {
-        public HorizontalScrollView(Context context) : base(context) { }
-        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public enum ToastLength { Short = 0, Long = 1 }
@@ -371,10 +216,7 @@ namespace Android.Widget
         Toast(string text) { _text = text; }
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
         public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(AppResources.GetString(resId));
-        public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text?.ToString());
         public void Show() { lock (Stubs.Device.DeviceState.Messages) Stubs.Device.DeviceState.Messages.Add(_text); }
-        public void Cancel() { }
-        public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
     }
 
     // ---- adapter views
@@ -406,49 +248,9 @@ namespace Android.Widget
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-        public virtual int ViewTypeCount => 1;
-        public virtual int GetItemViewType(int position) => 0;
-        public virtual bool HasStableIds => false;
-        public virtual bool IsEmpty => Count == 0;
         public void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Add(observer);
         public void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Remove(observer);
         public virtual void NotifyDataSetChanged() { foreach (var o in _observers.ToList()) o.OnChanged(); }
-        public virtual void NotifyDataSetInvalidated() { foreach (var o in _observers.ToList()) o.OnInvalidated(); }
-    }
-
-    public class BaseAdapter<T> : BaseAdapter
-    {
-        public override int Count => 0;
-        public override Java.Lang.Object GetItem(int position) => null;
-        public override long GetItemId(int position) => position;
-        public override View GetView(int position, View convertView, ViewGroup parent) => null;
-    }
-
-    /// <summary>An adapter of strings shown in a one-TextView row (Text1).</summary>
-    public class ArrayAdapter<T> : BaseAdapter
-    {
-        readonly Context _context;
-        readonly int _resource;
-        readonly List<T> _items;
-        int _dropDownResource;
-        public ArrayAdapter(Context context, int textViewResourceId) : this(context, textViewResourceId, new List<T>()) { }
-        public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { _context = context; _resource = _dropDownResource = textViewResourceId; _items = objects.ToList(); }
-        public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, (IList<T>)objects) { }
-        public void SetDropDownViewResource(int resource) => _dropDownResource = resource;
-        public override int Count => _items.Count;
-        public override Java.Lang.Object GetItem(int position) => _items[position]?.ToString();
-        public override long GetItemId(int position) => position;
-        public void Add(T item) { _items.Add(item); NotifyDataSetChanged(); }
-        public void Clear() { _items.Clear(); NotifyDataSetChanged(); }
-        public override View GetView(int position, View convertView, ViewGroup parent) => Row(_resource, position, parent);
-        public override View GetDropDownView(int position, View convertView, ViewGroup parent) => Row(_dropDownResource, position, parent);
-        View Row(int layout, int position, ViewGroup parent)
-        {
-            var view = LayoutInflater.From(_context).Inflate(layout, parent, false);
-            var text = view as TextView ?? view.FindViewById<TextView>(Android.Resource.Id.Text1);
-            if (text != null) text.Text = _items[position]?.ToString();
-            return view;
-        }
     }
 
     /// <summary>
@@ -509,19 +311,14 @@ namespace Android.Widget
         protected virtual void OnRowsLaidOut() { }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
-#pragma warning disable 67
-        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
-#pragma warning restore 67
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
         public event EventHandler<NothingSelectedEventArgs> NothingSelected;
-        public IOnItemClickListener OnItemClickListener { get; set; }
 
         /// <summary>Tell the item-click handlers the row at `position` was tapped.</summary>
         public virtual bool PerformItemClick(View view, int position, long id)
         {
-            bool handled = ItemClick != null || OnItemClickListener != null;
+            bool handled = ItemClick != null;
             ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
-            OnItemClickListener?.OnItemClick(this, view, position, id);
             return handled;
         }
 
@@ -537,18 +334,10 @@ namespace Android.Widget
 
         protected void RaiseNothingSelected() => NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
 
-        public interface IOnItemClickListener { void OnItemClick(AdapterView parent, View view, int position, long id); }
-
         public class ItemClickEventArgs : EventArgs
         {
             public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
             public AdapterView Parent { get; } public View View { get; } public int Position { get; } public long Id { get; }
-        }
-
-        public class ItemLongClickEventArgs : ItemClickEventArgs
-        {
-            public ItemLongClickEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
-            public bool Handled { get; set; }
         }
 
         public class ItemSelectedEventArgs : ItemClickEventArgs
@@ -584,19 +373,13 @@ namespace Android.Widget
         protected AbsListView(Context context) : base(context) { }
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected AbsListView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public ChoiceMode ChoiceMode { get; set; }
     }
-
-    public enum ChoiceMode { None = 0, Single = 1, Multiple = 2 }
 
     public class ListView : AbsListView
     {
         public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected ListView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public Android.Graphics.Drawables.Drawable Divider { get; set; }
-        public int DividerHeight { get; set; }
     }
 
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
@@ -608,7 +391,6 @@ namespace Android.Widget
 
         public int SelectedItemPosition => _selected;
         public Java.Lang.Object SelectedItem => _selected >= 0 && _selected < Count ? GetItemAtPosition(_selected) : null;
-        public long SelectedItemId => _selected;
         public View SelectedView => GetChildAt(_selected);
 
         /// <summary>Select a row; a change raises ItemSelected.</summary>
@@ -619,7 +401,6 @@ namespace Android.Widget
             RaiseItemSelected(position);
         }
 
-        public void SetSelection(int position, bool animate) => SetSelection(position);
 
         protected override View MakeRow(int position) => Adapter.GetDropDownView(position, null, this);
 
@@ -642,9 +423,7 @@ namespace Android.Widget
     {
         public Spinner(Context context) : base(context) { }
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Spinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
         protected Spinner(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public string Prompt { get; set; }
     }
 }
 
@@ -666,17 +445,10 @@ namespace Android.Text
         void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count);
     }
 
-    public interface ISpannable : Java.Lang.ICharSequence { }
-
-    public interface IEditable : ISpannable
+    public interface IEditable : Java.Lang.ICharSequence
     {
         IEditable Replace(int st, int en, Java.Lang.ICharSequence text);
         IEditable Replace(int st, int en, string text);
-        IEditable Insert(int where, string text);
-        IEditable Delete(int st, int en);
-        IEditable Append(string text);
-        IEditable Append(char text);
-        void Clear();
     }
 
     /// <summary>An editable text; on a TextView's EditableText every change goes through the view's watchers.</summary>
@@ -694,11 +466,6 @@ namespace Android.Text
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => Current.GetEnumerator();
         public IEditable Replace(int st, int en, Java.Lang.ICharSequence text) => Replace(st, en, text?.ToString());
         public IEditable Replace(int st, int en, string text) { Change(st, en, text ?? ""); return this; }
-        public IEditable Insert(int where, string text) => Replace(where, where, text);
-        public IEditable Delete(int st, int en) => Replace(st, en, "");
-        public IEditable Append(string text) => Replace(Length(), Length(), text);
-        public IEditable Append(char text) => Append(text.ToString());
-        public void Clear() => Replace(0, Length(), "");
     }
 
     public class TextChangedEventArgs : EventArgs
@@ -717,23 +484,6 @@ namespace Android.Text
         public IEditable Editable { get; }
     }
 
-    [Flags]
-    public enum InputTypes
-    {
-        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4,
-        TextVariationEmailAddress = 0x20, TextVariationPassword = 0x80, NumberFlagDecimal = 0x2000, NumberFlagSigned = 0x1000,
-        TextFlagCapSentences = 0x4000, TextFlagNoSuggestions = 0x80000,
-    }
-
-    public static class TextUtils
-    {
-        public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
-    }
-
-    public static class Html
-    {
-        public static Java.Lang.ICharSequence FromHtml(string source) => new Java.Lang.String(System.Text.RegularExpressions.Regex.Replace(source ?? "", "<[^>]+>", ""));
-    }
 }
 
 namespace Android.Graphics
@@ -763,31 +513,13 @@ namespace Android.Graphics
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
         public static Color Green => new Color(unchecked((int)0xFF00FF00));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
-        public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
         public static Color Gray => new Color(unchecked((int)0xFF888888));
-        public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-        public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
-        public static Color Orange => new Color(unchecked((int)0xFFFFA500));
         public static Color Transparent => new Color(0);
         public override string ToString() => $"#{_argb:X8}";
     }
 
     public class Canvas : Java.Lang.Object { }
     public class Bitmap : Java.Lang.Object { }
-    public class Paint : Java.Lang.Object { }
-    public class Rect : Java.Lang.Object { }
-    public class Typeface : Java.Lang.Object
-    {
-        public static Typeface Default { get; } = new Typeface();
-        public static Typeface DefaultBold { get; } = new Typeface();
-    }
-    public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3 }
-
-    public static class PorterDuff
-    {
-        public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn, SrcOut, DstOut, SrcAtop, DstAtop, Xor, Multiply, Screen }
-    }
 }
 
 namespace Android.Graphics.Drawables
@@ -795,12 +527,8 @@ namespace Android.Graphics.Drawables
     public abstract class Drawable : Java.Lang.Object
     {
         public virtual int IntrinsicHeight => 1;
-        public virtual int IntrinsicWidth => 1;
         public void SetBounds(int left, int top, int right, int bottom) { }
         public virtual void Draw(Canvas canvas) { }
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
-        public void SetTint(int tintColor) { }
-        public Drawable Mutate() => this;
     }
 
     public class ColorDrawable : Drawable
@@ -815,6 +543,4 @@ namespace Android.Graphics.Drawables
         public ResourceDrawable(int resourceId) { ResourceId = resourceId; }
         public int ResourceId { get; }
     }
-
-    public class BitmapDrawable : Drawable { }
 }
