@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using MemberAccess.Core.Models;
+using MemberAccess.Core.Models.Class;
+using MemberAccess.Core.Models.Common;
+using MemberAccess.Core.Models.ModuleTracking;
+using MemberAccess.Core.Models.Skt;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
+using MvvmCross.Platform.IoC;
+using MvvmCross.Plugins.Json;
+using MvvmCross.Plugins.Messenger;
+using ProducerAccessApp.Core.Models;
+using ProducerAccessApp.Core.Persistance;
+using ProducerAccessApp.Core.Services;
+using ProducerAccessApp.Core.Services.ModuleTracking;
+using ProducerAccessApp.Core.Services.Skt;
+using ProducerAccessApp.Core.ViewModels.Skt;
+using ProducerAccessApp.Core.ViewModels.Skt.Parameters;
+using Stubs.Device;
+using Xunit;
+
+namespace ProducerAccessApp.Tests.Core
+{
+    public class AccountAndUploadRuleTests
+    {
+        public AccountAndUploadRuleTests()
+        {
+            MvxSimpleIoCContainer.Initialize();
+        }
+
+        [Fact]
+        public void AccountAndTicketIds_PackTheirFields_AndSplitBack()
+        {
+            var account = new Account { CropYear = 2023, GinCode = 99999, AccountNo = 9999, LotNo = 99 };
+            Assert.Equal(202399999999999, account.AccountId);
+            Assert.Equal(202300012034506, new BaseAccount { CropYear = 2023, GinCode = 12, AccountNo = 345, LotNo = 6 }.AccountId);
+            Account.SplitAccountId(account.AccountId, out var y, out var g, out var a, out var l);
+            Assert.Equal((2023, 99999, 9999, 99), (y, g, a, l));
+            BaseAccount.SplitAccountId(202300012034506, out y, out g, out a, out l);
+            Assert.Equal((2023, 12, 345, 6), (y, g, a, l));
+
+            var ticket = new ScaleTicket { ScaleTicketNo = 987654, CropYear = 2023, GinCode = 9999, IsReversed = true };
+            Assert.Equal(987654202399991, ticket.ScaleTicketId);
+            ScaleTicket.SplitScaleTicketId(ticket.ScaleTicketId, out y, out g, out var no, out var reversed);
+            Assert.Equal((2023, 9999, 987654, true), (y, g, no, reversed));
+            ScaleTicket.SplitScaleTicketId(1234202300120, out y, out g, out no, out reversed);
+            Assert.Equal((2023, 12, 1234, false), (y, g, no, reversed));
+        }
+
+        private class Services : IAccountsService, ICropYearsService, IProducersService
+        {
+            public Account Account;
+            public Task<IEnumerable<Account>> GetAccountsAsync(string producerId, int cropYear) => null;
+            public Task<Account> GetAccountAsync(string producerId, long accountId) => Task.FromResult(Account);
+            public Task<ScaleTicketSummary> GetScaleTicketSummaryAsync(string producerId, long accountId, SummaryType summaryType) => Task.FromResult<ScaleTicketSummary>(null);
+            public Task<IEnumerable<ScaleTicket>> GetScaleTicketsAsync(string producerId, long accountId, SummaryType summaryType) => Task.FromResult<IEnumerable<ScaleTicket>>(null);
+            public Task<ClassSummary> GetClassSummaryAsync(string producerId, long accountId, SummaryType summaryType) => Task.FromResult<ClassSummary>(null);
+            public Task<int> GetCurrentCropYearAsync() => Task.FromResult(2024);
+            public Task<IEnumerable<int>> GetCropYearsAsync() => null;
+            public Task<IEnumerable<Producer>> GetProducersAsync(bool preferOffline) => null;
+            public Task<Producer> GetCurrentProducerAsync() => Task.FromResult(new Producer { ProducerId = "1" });
+            public Task SetCurrentProducerAsync(Producer producer) => Task.CompletedTask;
+        }
+
+        [Theory]
+        [InlineData(2024, true)]
+        [InlineData(2023, false)]
+        public async Task SummaryAndTickets_ChangePeriodOnlyForTheCurrentCropYear(int cropYear, bool canChange)
+        {
+            var s = new Services { Account = new Account { CropYear = cropYear, GinCode = 12, AccountNo = 345, LotNo = 1 } };
+            var summary = new AccountSummaryViewModel(s, s, s, new MvxJsonConverter(), null);
+            summary.Prepare(AccountParameters.FromAccount(s.Account));
+            var tickets = new ScaleTicketsViewModel(s, s, s, new MvxJsonConverter());
+            tickets.Prepare(AccountSummaryParameters.FromAccountSummary(s.Account, SummaryType.YearToDate));
+
+            foreach (dynamic vm in new object[] { summary, tickets })
+            {
+                await vm.Initialize();
+                await ((IMvxAsyncCommand)vm.ViewTodayCommand).ExecuteAsync();
+                Assert.Equal(canChange, (bool)vm.CanChangeSummaryType);
+                Assert.Equal(canChange ? SummaryType.Today : SummaryType.YearToDate, (SummaryType)vm.SummaryType);
+            }
+        }
+
+        private class Uploads : ICallInService
+        {
+            public List<int> Sent { get; } = new List<int>();
+            public int Failing = 2;
+            public Task<IEnumerable<CallInAccount>> GetCallInAccountsAsync(string producerId) => null;
+            public Task<CallInAccount> GetCallInAccountAsync(string producerId, string accountId) => null;
+            public Task<GinCallInOptions> GetGinCallInOptions(int ginCode) => null;
+            public Task<UploadResult> AddCallIn(string producerId, CallIn callin) => null;
+            public Task<bool> TryUploadCallIn(string producerId, CallIn callIn)
+            {
+                if (callIn.ModuleCount != Failing) Sent.Add(callIn.ModuleCount);
+                return Task.FromResult(callIn.ModuleCount != Failing);
+            }
+        }
+
+        [Fact]
+        public async Task UploadQueue_KeepsWhatFailed_UntilItGoesUp()
+        {
+            DeviceState.DataDirectory = Path.Combine(Path.GetTempPath(), "pa-queue-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DeviceState.DataDirectory);
+            var uploads = new Uploads();
+            Mvx.RegisterSingleton<ICallInService>(uploads);
+            var queue = new BackgroundUploadQueueService(new CacheStore(), new MvxMessengerHub());
+            foreach (var n in new[] { 1, 2, 3 })
+                await queue.AddItemAsync(new StoredProducerCallIn { ProducerId = "1", CallIn = new CallIn { ModuleCount = n } });
+
+            Assert.False(await queue.TryUploadItemsAsync());
+            Assert.Equal(new[] { 1, 3 }, uploads.Sent);
+            uploads.Failing = 0;
+            Assert.True(await queue.TryUploadItemsAsync());
+            Assert.True(await queue.TryUploadItemsAsync());
+            Assert.Equal(new[] { 1, 3, 2 }, uploads.Sent);
+        }
+    }
+}
