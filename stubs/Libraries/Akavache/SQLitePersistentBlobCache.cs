@@ -117,8 +117,13 @@ namespace Akavache.Sqlite3
             if (_connection == null) throw new ObjectDisposedException(nameof(SQLitePersistentBlobCache));
         }
 
-        /// <summary>Runs the work on the task pool, as Akavache does (an awaiting caller resumes later, never inline).</summary>
+        /// <summary>Runs the work on the task pool, as Akavache does. A caller on a thread with a synchronization
+        /// context (the UI thread) gets the result posted back to it, so it never resumes inline.</summary>
         internal static IObservable<T> Run<T>(Func<T> work)
-            => Observable.Start(work, System.Reactive.Concurrency.TaskPoolScheduler.Default);
+        {
+            var result = Observable.Start(work, System.Reactive.Concurrency.TaskPoolScheduler.Default);
+            var context = System.Threading.SynchronizationContext.Current;
+            return context == null ? result : result.ObserveOn(context);
+        }
     }
 }
