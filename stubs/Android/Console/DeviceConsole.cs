@@ -30,9 +30,6 @@ namespace Stubs.Android
         public int QuietMillis { get; set; } = 250;
         public int TimeoutMillis { get; set; } = 30000;
 
-        /// <summary>What the app's code threw on the UI thread (crashes), oldest first.</summary>
-        public IReadOnlyList<Exception> Crashes { get { lock (MainThread.Errors) return MainThread.Errors.ToList(); } }
-
         public string Screen() => Do(() => null);
 
         /// <summary>The launcher icon: starts the MainLauncher activity, or brings the running app to front.</summary>

@@ -29,7 +29,6 @@ namespace Stubs.Android
                 var title = activity is global::Android.Support.V7.App.AppCompatActivity compat ? compat.SupportActionBar.Title : activity.Title;
                 sb.AppendLine($"== {activity.GetType().Name} \"{Flat(title)}\"");
                 var options = new List<string>();
-                if ((activity as global::Android.Support.V7.App.AppCompatActivity)?.SupportActionBar.HomeAsUp == true) options.Add("[home]");
                 var menu = activity.OptionsMenu as Menu;
                 foreach (var item in menu?.Items ?? new List<IMenuItem>())
                     if (item.IsVisible) options.Add($"[{Name(item.ItemId) ?? "?"}] {Flat(item.Title)}{(item.IsEnabled ? "" : " (disabled)")}");

@@ -104,7 +104,6 @@ namespace Stubs.Android
                 {
                     Context.AlarmService => new AlarmManager(),
                     Context.NotificationService => new NotificationManager(),
-                    Context.InputMethodService => new global::Android.Views.InputMethods.InputMethodManager(),
                     _ => null,
                 };
                 if (s != null) _systemServices[name] = s;
@@ -254,8 +253,6 @@ namespace Stubs.Android
             service.OnCreate();
             return service;
         }
-
-        public static bool IsServiceRunning(Type type) => MainThread.Send(() => _services.ContainsKey(type));
 
         internal static void StopService(Service service) => MainThread.Post(() => DestroyService(service));
 

@@ -76,7 +76,6 @@ namespace Android.App
         public Android.Widget.FrameLayout ContentRoot { get; }
         public Intent Intent { get; set; }
         public bool IsFinishing { get; internal set; }
-        public bool IsDestroyed => State == ActivityState.Destroyed;
         public Application Application => AndroidDevice.Application;
         public override Context ApplicationContext => AndroidDevice.Application;
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
@@ -208,11 +207,9 @@ namespace Android.App
         public virtual void OnCreate() { }
         public virtual StartCommandResult OnStartCommand(Intent intent, [Android.Runtime.GeneratedEnum] StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public abstract IBinder OnBind(Intent intent);
-        public virtual bool OnUnbind(Intent intent) => false;
         public virtual void OnDestroy() { }
         public void StopSelf() => AndroidDevice.StopService(this);
         public void StartForeground(int id, Notification notification) { ForegroundId = id; AndroidDevice.Notify(id, notification); }
-        public void StopForeground(bool removeNotification) { if (removeNotification && ForegroundId != 0) AndroidDevice.CancelNotification(ForegroundId); ForegroundId = 0; }
         internal int ForegroundId { get; set; }
     }
 
@@ -223,13 +220,9 @@ namespace Android.App
     /// <summary>Alarms are kept on the device; the console's `alarms` fires them.</summary>
     public class AlarmManager : Java.Lang.Object
     {
-        public const long IntervalFifteenMinutes = 900000;
-        public const long IntervalHalfHour = 1800000;
         public const long IntervalHour = 3600000;
 
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation) => AndroidDevice.SetAlarm(operation, false);
-        public void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation) => AndroidDevice.SetAlarm(operation, false);
-        public void SetRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => AndroidDevice.SetAlarm(operation, true);
         public void SetInexactRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) => AndroidDevice.SetAlarm(operation, true);
         public void Cancel(PendingIntent operation) => AndroidDevice.CancelAlarm(operation);
     }
@@ -302,7 +295,6 @@ namespace Android.App
     {
         internal Stubs.Device.DeviceDialog Device;
         public Dialog() { }
-        public bool IsShowing { get { lock (Stubs.Device.DeviceState.Dialogs) return Device != null && Stubs.Device.DeviceState.Dialogs.Contains(Device); } }
         public virtual void Show()
         {
             if (Device == null) return;
@@ -328,11 +320,11 @@ namespace Stubs.Android
     public abstract class AlertDialogBuilder<TBuilder, TDialog> : Java.Lang.Object
         where TBuilder : AlertDialogBuilder<TBuilder, TDialog> where TDialog : Dialog, new()
     {
-        string _title, _message, _positive, _negative;
+        string _title, _message;
         string[] _items;
         int _checked = -1;
         bool _singleChoice;
-        Action<IDialogInterface, int> _itemClick, _positiveClick, _negativeClick;
+        Action<IDialogInterface, int> _itemClick;
 
         protected AlertDialogBuilder(Context context) { Context = context; }
         public Context Context { get; }
@@ -351,19 +343,17 @@ namespace Stubs.Android
         public TBuilder SetSingleChoiceItems(int itemsId, int checkedItem, EventHandler<DialogClickEventArgs> handler) => SetSingleChoiceItems(AppResources.GetStringArray(itemsId), checkedItem, handler);
         public TBuilder SetSingleChoiceItems(string[] items, int checkedItem, IDialogInterfaceOnClickListener listener) { _items = items; _checked = checkedItem; _singleChoice = true; _itemClick = Of(listener); return This; }
         public TBuilder SetSingleChoiceItems(int itemsId, int checkedItem, IDialogInterfaceOnClickListener listener) => SetSingleChoiceItems(AppResources.GetStringArray(itemsId), checkedItem, listener);
-        public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _positive = text; _positiveClick = Of(handler); return This; }
-        public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _negative = text; _negativeClick = Of(handler); return This; }
 
         public TDialog Create()
         {
             var dialog = new TDialog();
             var device = new Stubs.Device.DeviceDialog
             {
-                Title = _title, Message = _message, Positive = _positive, Negative = _negative,
+                Title = _title, Message = _message,
                 Options = _items?.ToList() ?? new List<string>(),
             };
             bool single = _singleChoice;
-            var itemClick = _itemClick; var positive = _positiveClick; var negative = _negativeClick;
+            var itemClick = _itemClick;
             if (single) DialogChecks.Set(device, _checked);
             device.Answered = which => MainThread.Run(() =>
             {
@@ -377,7 +367,6 @@ namespace Stubs.Android
                         // A list without check marks closes on a pick; a single-choice list stays until dismissed.
                         if (single && !dialog._dismissed) dialog.Show();
                     }
-                    else (which == -1 ? positive : negative)?.Invoke(dialog, which);
                 }
                 finally { dialog._answering = false; }
             });

@@ -322,7 +322,6 @@ namespace Android
             public const int Text1 = 0x01020014;
             public const int Home = 0x0102002c;
             public const int Message = 0x0102000b;
-            public const int Button1 = 0x01020019;
         }
 
         public sealed class Integer

@@ -13,13 +13,11 @@ namespace Android.Content
     {
         public const string AlarmService = "alarm";
         public const string NotificationService = "notification";
-        public const string InputMethodService = "input_method";
         public const string LayoutInflaterService = "layout_inflater";
 
         public virtual Context ApplicationContext => AndroidDevice.Application;
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
         public virtual string PackageName => AndroidDevice.PackageName;
-        public virtual Java.IO.File FilesDir => new Java.IO.File(Stubs.Device.DeviceState.DataDirectory);
 
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
@@ -81,11 +79,9 @@ namespace Android.Content
         public ActivityFlags Flags { get; set; }
         public IList<string> Categories { get; private set; } = new List<string>();
 
-        public Intent SetClass(Context packageContext, Type type) { ComponentType = type; return this; }
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent AddCategory(string category) { Categories.Add(category); return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
 
         /// <summary>A copy of the extras, or null when there are none (as on Android).</summary>
         public Bundle Extras => _extras == null || _extras.IsEmpty ? null : new Bundle(_extras);
@@ -94,11 +90,6 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { E.PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { E.PutInt(name, value); return this; }
         public Intent PutExtra(string name, bool value) { E.PutBoolean(name, value); return this; }
-        public Intent PutExtras(Bundle extras) { E.PutAll(extras); return this; }
-        public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;
-        public string GetStringExtra(string name) => _extras?.GetString(name);
-        public int GetIntExtra(string name, int defaultValue) => _extras == null ? defaultValue : _extras.GetInt(name, defaultValue);
-        public bool GetBooleanExtra(string name, bool defaultValue) => _extras == null ? defaultValue : _extras.GetBoolean(name, defaultValue);
 
         /// <summary>Android's filterEquals: action, class and categories (not extras).</summary>
         public bool FilterEquals(Intent other) => other != null && Action == other.Action && ComponentType == other.ComponentType && Categories.SequenceEqual(other.Categories);

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android's Java bridge (Java.Lang, Java.IO, Android.Runtime): plain .NET objects,
+// Stand-in for Xamarin.Android's Java bridge (Java.Lang, Android.Runtime): plain .NET objects,
 // no Java underneath. Only the members the app and the MvvmCross replacement call.
 using System;
 using System.Collections;
@@ -62,17 +62,6 @@ namespace Java.Lang
     public class IllegalArgumentException : RuntimeException
     {
         public IllegalArgumentException(string message) : base(message) { }
-    }
-}
-
-namespace Java.IO
-{
-    public class File : Java.Lang.Object
-    {
-        public File(string path) { AbsolutePath = path; }
-        public string AbsolutePath { get; }
-        public string Path => AbsolutePath;
-        public override string ToString() => AbsolutePath;
     }
 }
 

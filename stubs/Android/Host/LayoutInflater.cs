@@ -47,8 +47,6 @@ namespace Android.Views
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
-        public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
-
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)

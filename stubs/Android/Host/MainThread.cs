@@ -1,4 +1,4 @@
-// Stand-in for Android's main looper (Android.OS: Looper, Handler, Bundle, Binder, SystemClock): one UI
+// Stand-in for Android's main looper (Android.OS: Bundle, Binder, SystemClock): one UI
 // thread with its own SynchronizationContext runs the app's code, lifecycle and every console command.
 using System;
 using System.Collections.Generic;
@@ -173,21 +173,6 @@ namespace Android.OS
 {
     using Stubs.Android;
 
-    public sealed class Looper : Java.Lang.Object
-    {
-        Looper() { }
-        public static Looper MainLooper { get; } = new Looper();
-    }
-
-    /// <summary>Every handler posts to the one main thread.</summary>
-    public class Handler : Java.Lang.Object
-    {
-        public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { MainThread.Post(action); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { MainThread.PostDelayed(action, delayMillis); return true; }
-    }
-
     public static class SystemClock
     {
         public static long ElapsedRealtime() => Environment.TickCount64;
@@ -206,7 +191,6 @@ namespace Android.OS
         public Bundle(Bundle other) { if (other != null) PutAll(other); }
 
         public ICollection<string> KeySet() => new List<string>(_values.Keys);
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
         public bool IsEmpty => _values.Count == 0;
         public void Remove(string key) => _values.Remove(key);
         public void PutAll(Bundle other) { foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
@@ -216,8 +200,6 @@ namespace Android.OS
         public void PutString(string key, string value) => _values[key] = value;
         public string GetString(string key) => Read<string>(key, null);
         public void PutInt(string key, int value) => _values[key] = value;
-        public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
         public void PutBoolean(string key, bool value) => _values[key] = value;
-        public bool GetBoolean(string key, bool defaultValue) => Read(key, defaultValue);
     }
 }

@@ -26,9 +26,6 @@ namespace Android.Support.V7.App
         string _title;
         internal ActionBar(Android.App.Activity activity) { _activity = activity; }
         public string Title { get => _title ?? _activity.Title; set => _title = value; }
-        /// <summary>The home/up button shows (an `option home` in the console).</summary>
-        public bool HomeAsUp { get; private set; }
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
     }
 
     public class AlertDialog : Android.App.Dialog
@@ -129,12 +126,6 @@ namespace Android.Support.V7.Widget
             public void UnregisterAdapterDataObserver(AdapterDataObserver observer) => _observers.Remove(observer);
             void Each(Action<AdapterDataObserver> a) { foreach (var o in _observers.ToList()) a(o); }
             public void NotifyDataSetChanged() => Each(o => o.OnChanged());
-            public void NotifyItemChanged(int position) => Each(o => o.OnItemRangeChanged(position, 1));
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Each(o => o.OnItemRangeChanged(positionStart, itemCount));
-            public void NotifyItemInserted(int position) => Each(o => o.OnItemRangeInserted(position, 1));
-            public void NotifyItemRangeInserted(int positionStart, int itemCount) => Each(o => o.OnItemRangeInserted(positionStart, itemCount));
-            public void NotifyItemRemoved(int position) => Each(o => o.OnItemRangeRemoved(position, 1));
-            public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Each(o => o.OnItemRangeRemoved(positionStart, itemCount));
         }
 
         public abstract class AdapterDataObserver : Java.Lang.Object
@@ -163,7 +154,6 @@ namespace Android.Support.V7.Widget
             protected ViewHolder(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
             public View ItemView { get; protected set; }
             internal int Position { get; set; } = -1;
-            public int AdapterPosition => Position;
         }
 
         public abstract class LayoutManager : Java.Lang.Object { }
@@ -213,12 +203,8 @@ namespace Android.Support.V4.Widget
         }
 
         public IEnumerable<View> Drawers => Children.Where(c => DrawerGravity(c) != 0);
-        View Find(int gravity) => Drawers.FirstOrDefault(c => DrawerGravity(c) == ((gravity & 0x7) == 5 ? (int)GravityFlags.End : (int)GravityFlags.Start));
 
-        public bool IsDrawerOpen(int drawerGravity) => Find(drawerGravity) is View v && _open.Contains(v);
         public bool IsDrawerOpen(View drawer) => _open.Contains(drawer);
-        public void OpenDrawer(int gravity) { if (Find(gravity) is View v) _open.Add(v); }
-        public void CloseDrawer(int gravity) { if (Find(gravity) is View v) _open.Remove(v); }
         public void CloseDrawers() => _open.Clear();
     }
 }
@@ -228,7 +214,7 @@ namespace Android.Support.Design.Widget
     /// <summary>A snackbar: Show() records its text on the device for the screen print.</summary>
     public class Snackbar : Java.Lang.Object
     {
-        public const int LengthIndefinite = -2, LengthShort = -1, LengthLong = 0;
+        public const int LengthShort = -1, LengthLong = 0;
         readonly TextView _text;
         string _action;
 

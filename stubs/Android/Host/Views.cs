@@ -71,20 +71,16 @@ namespace Android.Views
 
         // ---- clicks
 
-        public interface IOnClickListener { void OnClick(View v); }
-        IOnClickListener _clickListener;
         EventHandler _click;
 
         public event EventHandler Click { add { _click += value; Clickable = true; } remove { _click -= value; } }
-        public void SetOnClickListener(IOnClickListener l) { _clickListener = l; Clickable = true; }
-        public virtual bool HasOnClickListeners => _click != null || _clickListener != null;
+        public virtual bool HasOnClickListeners => _click != null;
 
         /// <summary>Call the click handlers, as a tap does; true when one was called.</summary>
         public virtual bool PerformClick()
         {
-            bool handled = _click != null || _clickListener != null;
+            bool handled = _click != null;
             _click?.Invoke(this, EventArgs.Empty);
-            _clickListener?.OnClick(this);
             return handled;
         }
 
@@ -120,7 +116,6 @@ namespace Android.Views
         public IReadOnlyList<View> Children => _children;
         public int ChildCount => _children.Count;
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
-        public int IndexOfChild(View child) => _children.IndexOf(child);
 
         public virtual void AddView(View child) => AddView(child, -1);
         public virtual void AddView(View child, LayoutParams lp) { child.LayoutParameters = lp; AddView(child, -1); }
@@ -142,8 +137,6 @@ namespace Android.Views
             if (view != null && _children.Remove(view)) view.Parent = null;
         }
 
-        public virtual void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
-
         public virtual void RemoveAllViews()
         {
             foreach (var c in _children) c.Parent = null;
@@ -164,7 +157,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int FillParent = -1;
             public const int WrapContent = -2;
             public LayoutParams(int width, int height) { Width = width; Height = height; }
             public LayoutParams(LayoutParams source) : this(source.Width, source.Height) { }
@@ -176,11 +168,8 @@ namespace Android.Views
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
             public MarginLayoutParams(LayoutParams source) : base(source) { }
-            public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
             public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
-            public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
         }
     }
 
@@ -295,16 +284,6 @@ namespace Android.Views
 
 }
 
-namespace Android.Views.InputMethods
-{
-    public class InputMethodManager : Java.Lang.Object
-    {
-        public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => true;
-    }
-
-    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
-}
-
 namespace Android.Animation
 {
     public class Animator : Java.Lang.Object
@@ -325,4 +304,10 @@ namespace Android.Animation
         public virtual void OnAnimationCancel(Animator animation) { }
         public virtual void OnAnimationRepeat(Animator animation) { }
     }
+}
+
+namespace Android.Views.InputMethods
+{
+    /// <summary>Kept so the app's `using Android.Views.InputMethods;` resolves; the app calls none of it.</summary>
+    public class InputMethodManager : Java.Lang.Object { }
 }

@@ -38,20 +38,16 @@ namespace Android.Widget
 
         /// <summary>The text; setting it tells the watchers and the TextChanged/AfterTextChanged handlers.</summary>
         public virtual string Text { get => _text; set => ChangeText(0, _text.Length, value ?? ""); }
-        public void SetText(int resId) => Text = AppResources.GetString(resId);
         public string Hint { get; set; }
         public string Error { get; set; }
         public int Length() => _text.Length;
         public int CurrentTextColor { get; private set; } = unchecked((int)0xFF000000);
         public void SetTextColor(Android.Graphics.Color color) => CurrentTextColor = color.ToArgb();
-        public int SelectionStart => _selStart;
-        public int SelectionEnd => _selEnd;
 
         /// <summary>The editable text (the watchers see this one).</summary>
         public IEditable EditableText => _editable ??= new EditableImpl(this);
 
         public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
-        public void RemoveTextChangedListener(ITextWatcher watcher) => _watchers.Remove(watcher);
 
         public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
         public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -498,23 +494,15 @@ namespace Android.Graphics
         static Color Of(int a, int r, int g, int b) => new Color((a << 24) | (r << 16) | (g << 8) | b);
         public byte A => (byte)(_argb >> 24);
         public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
         public byte B => (byte)_argb;
         public int ToArgb() => _argb;
         public static implicit operator int(Color c) => c._argb;
         public static Color Rgb(int red, int green, int blue) => Of(255, red & 255, green & 255, blue & 255);
-        public static Color Argb(int alpha, int red, int green, int blue) => Of(alpha & 255, red & 255, green & 255, blue & 255);
-        public static int GetAlphaComponent(int color) => (color >> 24) & 255;
         public static int GetRedComponent(int color) => (color >> 16) & 255;
         public static int GetGreenComponent(int color) => (color >> 8) & 255;
         public static int GetBlueComponent(int color) => color & 255;
         public static Color ParseColor(string colorString) => new Color(AppResources.ParseColor(colorString));
-        public static Color Black => new Color(unchecked((int)0xFF000000));
-        public static Color White => new Color(unchecked((int)0xFFFFFFFF));
-        public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF00FF00));
         public static Color Gray => new Color(unchecked((int)0xFF888888));
-        public static Color Transparent => new Color(0);
         public override string ToString() => $"#{_argb:X8}";
     }
 
