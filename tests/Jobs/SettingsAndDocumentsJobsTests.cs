@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ProducerAccessApp.Tests.Jobs
 {
-    /// <summary>Jobs 11 to 20 and 22: statements, checks, signatures, settings, logout, push, price input.</summary>
+    /// <summary>Jobs 11 to 20, 22 and 23: statements, checks, signatures, settings, logout, push, price input, pull to refresh.</summary>
     public class SettingsAndDocumentsJobsTests
     {
         [Fact]
@@ -35,6 +35,21 @@ namespace ProducerAccessApp.Tests.Jobs
         }
 
         [Fact]
+        public void CheckRegister_PulledDown_ShowsAPaymentTheServerGotSince()
+        {
+            using var phone = new Phone();
+            phone.SignIn();
+            Assert.Contains("invoice_list [list: 5]", phone.Device.Item("menu_items", 4));
+            lock (phone.Server.State.Sync)
+                phone.Server.State.Payments.Add(new Stubs.Server.PaymentRecord { ProducerId = "40125", CheckNo = 50299, CheckStatusDescription = "Paid", PaidDate = DateTime.Today, CheckDate = DateTime.Today });
+            Assert.DoesNotContain("50299", phone.Device.Screen());
+
+            var pulled = phone.Device.Execute("pull invoice_list");
+            Assert.Matches(@"invoice_list \[list: 6\]\n *\[0\] 50299 ", pulled);
+            Assert.DoesNotContain("[refreshing]", pulled);
+        }
+
+        [Fact]
         public void Signatures_TapOpensTheSigningPage_BackReloadsTheList()
         {
             using var phone = new Phone();
@@ -57,8 +72,13 @@ namespace ProducerAccessApp.Tests.Jobs
             phone.SignIn();
             Assert.Matches(@"\[0\] Email\n *\[1\] Mobile Numbers\n *\[2\] Alerts\n *\[3\] Futures\n *\[4\] Logout", phone.Device.Tap("menu_settings"));
 
-            phone.Device.Back();
             phone.Device.Offline();
+            var email = phone.Device.Item("settings_list", 0); // a binding that throws is logged, not a crash
+            Assert.Contains("HomeActivity \"Email\"", email);
+            Assert.Contains("snackbar: Unable to modify alerts while offline", email);
+            Assert.DoesNotContain("crash:", email);
+            Assert.Contains("HomeActivity \"Settings\"", phone.Device.Back());
+            phone.Device.Back();
             var offline = phone.Device.Tap("menu_settings");
             Assert.Contains("HomeActivity \"Settings\"", offline);
             Assert.DoesNotContain("Email", offline);

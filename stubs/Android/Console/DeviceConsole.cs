@@ -66,6 +66,16 @@ namespace Stubs.Android
             }
         });
 
+        /// <summary>A swipe down on a list (or its refresh layout): the nearest refresh layout around it refreshes.</summary>
+        public string Pull(string id) => Do(() =>
+        {
+            View view = Find(id);
+            while (view != null && view is not global::Android.Support.V4.Widget.SwipeRefreshLayout) view = view.Parent as View;
+            if (view is not global::Android.Support.V4.Widget.SwipeRefreshLayout layout) throw new ConsoleCommandException($"{id} is in no refresh layout");
+            if (!layout.Enabled) return null;
+            return layout.Pull;
+        });
+
         /// <summary>Replace a text field's text, as typed.</summary>
         public string Type(string id, string text) => Do(() =>
         {
@@ -194,6 +204,7 @@ namespace Stubs.Android
                 case "launch": return Launch();
                 case "tap": return Tap(Arg(0));
                 case "item": return Item(Arg(0), Int(1));
+                case "pull": return Pull(Arg(0));
                 case "type": return Type(Arg(0), rest.Substring(Arg(0).Length).TrimStart());
                 case "option": return Option(Arg(0));
                 case "choose": return Choose(Int(0));
@@ -212,7 +223,7 @@ namespace Stubs.Android
             }
         }
 
-        public const string Help = "screen, launch, tap <id>, item <id> <n>, type <id> <text>, option <id>, choose <n>, yes, no, back, offline, online, gps <lat> <lon> [accuracy] | gps off, token <t>, push <title>|<body>[|key=value...], open-notification, alarms, quit";
+        public const string Help = "screen, launch, tap <id>, item <id> <n>, pull <id>, type <id> <text>, option <id>, choose <n>, yes, no, back, offline, online, gps <lat> <lon> [accuracy] | gps off, token <t>, push <title>|<body>[|key=value...], open-notification, alarms, quit";
 
         /// <summary>Read command lines and print the screen after each; `quit` closes the app and ends.</summary>
         public void Run(TextReader input, TextWriter output)

@@ -12,8 +12,9 @@ namespace Stubs.Android
 {
     /// <summary>
     /// Prints what the screen shows: the top activity's type and title, its options menu, each shown view
-    /// (id name, kind, text or state), list rows, drawers, the web view's page, open dialogs, and the
-    /// snackbars, toasts, notifications and crashes since the last print. Run it on the main thread.
+    /// (id name, kind, text or state), list rows, drawers, a refresh running, the web view's page, open
+    /// dialogs, and the snackbars, toasts, notifications and crashes since the last print. Run it on the main
+    /// thread.
     /// </summary>
     public static class ScreenPrinter
     {
@@ -95,6 +96,10 @@ namespace Stubs.Android
                         Line(sb, indent, $"drawer {Label(drawer)} ({(d.IsDrawerOpen(drawer) ? "open" : "closed")}):");
                         if (drawer is ViewGroup dg) foreach (var c in dg.Children) View(sb, c, indent + 1); else View(sb, drawer, indent + 1);
                     }
+                    return;
+                case global::Android.Support.V4.Widget.SwipeRefreshLayout r when r.Refreshing:
+                    Line(sb, indent, $"{Label(r)} [refreshing]");
+                    foreach (var c in r.Children) View(sb, c, indent + 1);
                     return;
                 case ViewGroup g:
                     if (g.HasOnClickListeners && Name(g.Id) != null) { Line(sb, indent, $"{Label(g)} [tap]:{Off(g)}"); indent++; }

@@ -1,5 +1,6 @@
 // Stand-in for the Android support libraries v7 (AppCompatActivity, ActionBar,
-// AlertDialog, RecyclerView, AppCompatSpinner), v4 DrawerLayout and design Snackbar: state only, no drawing.
+// AlertDialog, RecyclerView, AppCompatSpinner), v4 DrawerLayout and SwipeRefreshLayout, and design Snackbar: state
+// only, no drawing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -206,6 +207,26 @@ namespace Android.Support.V4.Widget
 
         public bool IsDrawerOpen(View drawer) => _open.Contains(drawer);
         public void CloseDrawers() => _open.Clear();
+    }
+
+    /// <summary>A swipe-to-refresh layout: a pull (the console's `pull`) shows it refreshing and raises Refresh;
+    /// it refreshes until Refreshing is set back to false.</summary>
+    public class SwipeRefreshLayout : ViewGroup
+    {
+        public SwipeRefreshLayout(Context context) : base(context) { }
+        public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        public event EventHandler Refresh;
+
+        public bool Refreshing { get; set; }
+
+        /// <summary>A swipe down: starts a refresh unless one is showing.</summary>
+        public void Pull()
+        {
+            if (Refreshing) return;
+            Refreshing = true;
+            Refresh?.Invoke(this, EventArgs.Empty);
+        }
     }
 }
 

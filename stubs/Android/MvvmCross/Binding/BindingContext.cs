@@ -161,6 +161,10 @@ namespace MvvmCross.Binding.BindingContext
             if (value == MvxBindingConstant.UnsetValue) value = null;
             _updatingTarget = true;
             try { _target.SetValue(value); }
+            catch (Exception e)
+            {
+                MvxTraceLogProvider.Mvx.ErrorException("Problem seen during binding execution", e);
+            }
             finally { _updatingTarget = false; }
         }
 

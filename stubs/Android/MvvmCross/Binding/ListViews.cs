@@ -1,8 +1,9 @@
 // Replacement for MvvmCross 5's bindable list views (stand-in, see README): MvxAdapter, MvxListView,
-// MvxSpinner and MvxAppCompatSpinner. Each row is inflated from the item template (`local:MvxItemTemplate`,
+// MvxSpinner, MvxAppCompatSpinner and MvxSwipeRefreshLayout. Each row is inflated from the item template (`local:MvxItemTemplate`,
 // `local:MvxDropDownItemTemplate`) with its item as data context; a template without bindings that is a
 // text view (Android's simple_spinner_item) shows the item's text. ItemClick runs a command with the item;
-// SelectedItem is two-way (SelectedItemChanged).
+// SelectedItem is two-way (SelectedItemChanged). A pull on MvxSwipeRefreshLayout runs its RefreshCommand
+// (when it can execute); Refreshing binds as a plain property.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -201,5 +202,21 @@ namespace MvvmCross.Droid.Support.V7.AppCompat.Widget
     public class MvxAppCompatSpinner : MvvmCross.Binding.Droid.Views.MvxSpinner
     {
         public MvxAppCompatSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+}
+
+namespace MvvmCross.Droid.Support.V4
+{
+    public class MvxSwipeRefreshLayout : Android.Support.V4.Widget.SwipeRefreshLayout
+    {
+        public MvxSwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Refresh += (sender, e) =>
+            {
+                if (RefreshCommand?.CanExecute(null) == true) RefreshCommand.Execute(null);
+            };
+        }
+
+        public ICommand RefreshCommand { get; set; }
     }
 }
