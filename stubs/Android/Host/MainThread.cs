@@ -9,14 +9,13 @@ namespace Stubs.Android
 {
     /// <summary>
     /// The app's single UI thread. Post/Send queue work on it; IsMainThread tells whether the caller is on it;
-    /// WaitForIdle returns once its queue has been empty (and no HTTP request of the process is in flight,
-    /// no delayed post is due soon) for a quiet period, or the timeout passed.
+    /// WaitForIdle returns once its queue has been empty (and no HTTP request of the process is in flight)
+    /// for a quiet period, or the timeout passed.
     /// </summary>
     public static class MainThread
     {
         static readonly object _lock = new object();
         static readonly Queue<Action> _queue = new Queue<Action>();
-        static readonly List<(DateTime due, Action action)> _delayed = new List<(DateTime, Action)>();
         static Thread _thread;
         static bool _running;
         static DateTime _lastBusy = DateTime.UtcNow;
@@ -39,13 +38,6 @@ namespace Stubs.Android
         public static void Post(Action action)
         {
             lock (_lock) { _queue.Enqueue(action); _lastBusy = DateTime.UtcNow; Monitor.PulseAll(_lock); }
-        }
-
-        public static void PostDelayed(Action action, long delayMillis)
-        {
-            if (delayMillis <= 0) { Post(action); return; }
-            var entry = (DateTime.UtcNow.AddMilliseconds(delayMillis), action);
-            lock (_lock) { _delayed.Add(entry); Monitor.PulseAll(_lock); }
         }
 
         /// <summary>Run on the UI thread and wait for it (inline when already there); exceptions reach the caller.</summary>
@@ -77,7 +69,7 @@ namespace Stubs.Android
 
         /// <summary>
         /// Wait until the app is idle: the UI queue empty and nothing running on it, no HTTP request in flight,
-        /// no delayed post due within two seconds, no queued thread-pool work, all for quietMillis in a row.
+        /// no queued thread-pool work, all for quietMillis in a row.
         /// </summary>
         public static bool WaitForIdle(int quietMillis = 250, int timeoutMillis = 20000)
         {
@@ -89,8 +81,7 @@ namespace Stubs.Android
                 lock (_lock)
                 {
                     var now = DateTime.UtcNow;
-                    busy = _queue.Count > 0 || _running || HttpWatch.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0
-                           || _delayed.Exists(d => d.due < now.AddSeconds(2));
+                    busy = _queue.Count > 0 || _running || HttpWatch.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0;
                     if (busy) _lastBusy = now;
                     else if ((now - _lastBusy).TotalMilliseconds >= quietMillis) return true;
                 }
@@ -104,19 +95,11 @@ namespace Stubs.Android
             SynchronizationContext.SetSynchronizationContext(Context);
             while (true)
             {
-                Action next = null;
+                Action next;
                 lock (_lock)
                 {
-                    while (next == null)
-                    {
-                        var now = DateTime.UtcNow;
-                        int due = _delayed.FindIndex(d => d.due <= now);
-                        if (due >= 0) { next = _delayed[due].action; _delayed.RemoveAt(due); break; }
-                        if (_queue.Count > 0) { next = _queue.Dequeue(); break; }
-                        int wait = 1000;
-                        foreach (var d in _delayed) wait = Math.Min(wait, Math.Max(1, (int)(d.due - now).TotalMilliseconds));
-                        Monitor.Wait(_lock, wait);
-                    }
+                    while (_queue.Count == 0) Monitor.Wait(_lock);
+                    next = _queue.Dequeue();
                     _running = true;
                 }
                 Guard(next);

@@ -184,7 +184,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected FrameLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
     }
 
     public class LinearLayout : ViewGroup
@@ -192,15 +191,6 @@ namespace Android.Widget
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected LinearLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        protected override void ApplyAttributes(IAttributeSet attrs)
-        {
-            base.ApplyAttributes(attrs);
-            if (attrs.GetAttributeValue(null, "orientation") == "vertical") Orientation = Orientation.Vertical;
-        }
-
-        public Orientation Orientation { get; set; } = Orientation.Horizontal;
-
     }
 
     public enum ToastLength { Short = 0, Long = 1 }
@@ -279,7 +269,6 @@ namespace Android.Widget
 
         public int Count => _adapter?.Count ?? 0;
         public Java.Lang.Object GetItemAtPosition(int position) => _adapter?.GetItem(position);
-        public View EmptyView { get; set; }
 
         /// <summary>Rebuild the rows on the next turn of the main loop (coalesced).</summary>
         public void RequestRows()
@@ -299,7 +288,6 @@ namespace Android.Widget
                 var row = MakeRow(i);
                 if (row != null) AddView(row);
             }
-            if (EmptyView != null) EmptyView.Visibility = count == 0 ? ViewStates.Visible : ViewStates.Gone;
             OnRowsLaidOut();
         }
 
