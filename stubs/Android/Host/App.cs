@@ -267,7 +267,6 @@ namespace Android.App
         public string BigText { get; internal set; }
         public PendingIntent ContentIntent { get; set; }
         public bool AutoCancel { get; internal set; }
-        public bool Ongoing { get; internal set; }
         public int SmallIcon { get; internal set; }
 
         public class Builder : Java.Lang.Object
@@ -277,7 +276,7 @@ namespace Android.App
             public Builder SetContentTitle(string title) { _n.ContentTitle = title; return this; }
             public Builder SetContentText(string text) { _n.ContentText = text; return this; }
             public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
-            public Builder SetOngoing(bool ongoing) { _n.Ongoing = ongoing; return this; }
+            public Builder SetOngoing(bool ongoing) => this;
             public Notification Build() => _n;
         }
     }

@@ -50,9 +50,7 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(Context context, Type type) { PackageName = AndroidDevice.PackageName; ClassName = type.FullName; }
-        public string PackageName { get; }
-        public string ClassName { get; }
+        public ComponentName(Context context, Type type) { }
     }
 
     /// <summary>An intent: the component type (or an action), flags, categories and extras.</summary>
@@ -142,9 +140,6 @@ namespace Android.Util
     /// ("id", "text", "MvxBind"), values are raw ("@string/x", "Text Name").</summary>
     public interface IAttributeSet
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
         /// <summary>The raw value of the attribute named `name` (the namespace is not compared), or null.</summary>
         string GetAttributeValue(string namespaceUri, string name);
         /// <summary>The id a reference attribute names ("@layout/row"), or defaultValue when it is absent.</summary>
@@ -177,11 +172,7 @@ namespace Stubs.Android
 
         /// <summary>The raw value of the attribute, or null.</summary>
         public string this[string name] => _list.FirstOrDefault(kv => kv.Key == name).Value;
-        public IReadOnlyList<KeyValuePair<string, string>> All => _list;
 
-        public int AttributeCount => _list.Count;
-        public string GetAttributeName(int index) => _list[index].Key;
-        public string GetAttributeValue(int index) => _list[index].Value;
         public string GetAttributeValue(string namespaceUri, string name) => this[name];
         public int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue) =>
             this[attribute] is string v ? AppResources.ResolveId(v) : defaultValue;

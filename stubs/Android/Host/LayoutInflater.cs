@@ -125,7 +125,7 @@ namespace Android.Views
             }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {
-                throw new InflateException($"Binary XML: error inflating class {type.FullName}: {ex.InnerException.Message}", ex.InnerException);
+                throw new InflateException($"Binary XML: error inflating class {type.FullName}: {ex.InnerException.Message}");
             }
             throw new InflateException($"{type.FullName} has no (Context, IAttributeSet) constructor");
         }
@@ -201,7 +201,5 @@ namespace Android.Views
     public class InflateException : Java.Lang.RuntimeException
     {
         public InflateException(string message) : base(message) { }
-        public InflateException(string message, Exception inner) : base(message + " ") { InnerError = inner; }
-        public Exception InnerError { get; }
     }
 }

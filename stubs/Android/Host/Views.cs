@@ -62,8 +62,7 @@ namespace Android.Views
         public IViewParent Parent { get; internal set; }
         public int Right => 0; public int Bottom => 0; public int Width => 0; public int Height => 0;
         public int PaddingLeft => 0; public int PaddingTop => 0; public int PaddingRight => 0; public int PaddingBottom => 0;
-        public Android.Graphics.Drawables.Drawable Background { get; private set; }
-        public void SetBackgroundColor(Android.Graphics.Color color) => Background = new Android.Graphics.Drawables.ColorDrawable(color);
+        public void SetBackgroundColor(Android.Graphics.Color color) { }
         public virtual void Invalidate() { }
 
         /// <summary>Shown: this and every parent visible.</summary>

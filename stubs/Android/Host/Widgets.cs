@@ -36,7 +36,7 @@ namespace Android.Widget
             else if (color != null && AppResources.ResolveId(color) is int cid && cid != 0 && AppResources.GetTypeName(cid) == "color") CurrentTextColor = AppResources.GetColor(cid);
         }
 
-        /// <summary>The text; setting it tells the watchers and the TextChanged/AfterTextChanged handlers.</summary>
+        /// <summary>The text; setting it tells the watchers and the AfterTextChanged handlers.</summary>
         public virtual string Text { get => _text; set => ChangeText(0, _text.Length, value ?? ""); }
         public string Hint { get; set; }
         public string Error { get; set; }
@@ -49,8 +49,6 @@ namespace Android.Widget
 
         public void AddTextChangedListener(ITextWatcher watcher) => _watchers.Add(watcher);
 
-        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
-        public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 
         internal void ChangeText(int start, int end, string replacement)
@@ -58,13 +56,11 @@ namespace Android.Widget
             int before = end - start, after = replacement.Length;
             var oldSeq = new Java.Lang.String(_text);
             foreach (var w in _watchers.ToList()) w.BeforeTextChanged(oldSeq, start, before, after);
-            BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(oldSeq, start, before, after));
             _text = _text.Substring(0, start) + replacement + _text.Substring(end);
             var newSeq = new Java.Lang.String(_text);
             foreach (var w in _watchers.ToList()) w.OnTextChanged(newSeq, start, before, after);
-            TextChanged?.Invoke(this, new TextChangedEventArgs(newSeq, start, before, after));
             foreach (var w in _watchers.ToList()) w.AfterTextChanged(EditableText);
-            AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(EditableText));
+            AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
             if (this is EditText) SetSelectionInternal(_text.Length, _text.Length);
         }
 
@@ -452,21 +448,7 @@ namespace Android.Text
         public IEditable Replace(int st, int en, string text) { Change(st, en, text ?? ""); return this; }
     }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(Java.Lang.ICharSequence text, int start, int beforeCount, int afterCount)
-        { Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount; }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
-
-    public class AfterTextChangedEventArgs : EventArgs
-    {
-        public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
-        public IEditable Editable { get; }
-    }
+    public class AfterTextChangedEventArgs : EventArgs { }
 
 }
 
@@ -509,8 +491,7 @@ namespace Android.Graphics.Drawables
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable(Color color) { Color = color; }
-        public Color Color { get; set; }
+        public ColorDrawable(Color color) { }
     }
 
     /// <summary>A drawable from a resource (stand-in: only its id is kept).</summary>

@@ -16,7 +16,6 @@ namespace Akavache.Sqlite3
 
         public SQLitePersistentBlobCache(string databaseFile)
         {
-            DatabaseFile = databaseFile;
             _connection = new SqliteConnection(new SqliteConnectionStringBuilder
             {
                 DataSource = databaseFile,
@@ -26,8 +25,6 @@ namespace Akavache.Sqlite3
             Execute("CREATE TABLE IF NOT EXISTS CacheElement (Key TEXT PRIMARY KEY, Value BLOB NOT NULL, " +
                     "CreatedAt INTEGER NOT NULL, Expiration INTEGER NULL)");
         }
-
-        public string DatabaseFile { get; }
 
         public IObservable<Unit> Insert(string key, byte[] data, DateTimeOffset? absoluteExpiration = null) => Run(() =>
         {

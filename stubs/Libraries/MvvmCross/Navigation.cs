@@ -59,7 +59,7 @@ namespace MvvmCross.Core.Navigation
         {
             var viewModel = (IMvxViewModel)Mvx.IocConstruct(viewModelType);
             viewModel.Prepare();
-            return Show(viewModel, presentationBundle);
+            return Show(viewModel);
         }
 
         public Task Navigate<TViewModel, TParameter>(TParameter param, IMvxBundle presentationBundle = null) where TViewModel : IMvxViewModel<TParameter>
@@ -67,7 +67,7 @@ namespace MvvmCross.Core.Navigation
             var viewModel = (TViewModel)Mvx.IocConstruct(typeof(TViewModel));
             viewModel.Prepare();
             viewModel.Prepare(param);
-            return Show(viewModel, presentationBundle);
+            return Show(viewModel);
         }
 
         /// <summary>Routes come from registered url patterns; this app registers none, so nothing is shown.</summary>
@@ -77,13 +77,10 @@ namespace MvvmCross.Core.Navigation
             return Task.CompletedTask;
         }
 
-        async Task Show(IMvxViewModel viewModel, IMvxBundle presentationBundle)
+        async Task Show(IMvxViewModel viewModel)
         {
             viewModel.InitializeTask = MvxViewModel.StartInitialize(viewModel);
-            ViewDispatcher.ShowViewModel(new MvxViewModelInstanceRequest(viewModel)
-            {
-                PresentationValues = presentationBundle?.Data
-            });
+            ViewDispatcher.ShowViewModel(new MvxViewModelInstanceRequest(viewModel));
             try
             {
                 await viewModel.InitializeTask;

@@ -114,18 +114,9 @@ namespace MvvmCross.Core.ViewModels
 
     public class MvxViewModelRequest
     {
-        public MvxViewModelRequest() { }
-
-        public MvxViewModelRequest(Type viewModelType, IMvxBundle parameterBundle = null, IMvxBundle presentationBundle = null)
-        {
-            ViewModelType = viewModelType;
-            ParameterValues = parameterBundle?.Data;
-            PresentationValues = presentationBundle?.Data;
-        }
+        public MvxViewModelRequest(Type viewModelType) { ViewModelType = viewModelType; }
 
         public Type ViewModelType { get; set; }
-        public IDictionary<string, string> ParameterValues { get; set; }
-        public IDictionary<string, string> PresentationValues { get; set; }
     }
 
     /// <summary>A request for a view model that already exists (what navigation sends).</summary>
