@@ -213,7 +213,6 @@ namespace Android.Support.V4.Widget
     /// it refreshes until Refreshing is set back to false.</summary>
     public class SwipeRefreshLayout : ViewGroup
     {
-        public SwipeRefreshLayout(Context context) : base(context) { }
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public event EventHandler Refresh;
