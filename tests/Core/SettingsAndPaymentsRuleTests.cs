@@ -58,10 +58,12 @@ namespace ProducerAccessApp.Tests.Core
             var server = new Server { Answer = r => Json("[{\"checkNo\":1,\"paidDate\":\"2026-01-05\"},{\"checkNo\":2,\"paidDate\":\"2026-03-01\"},{\"checkNo\":3,\"paidDate\":\"2026-02-01\"}]") };
             var service = new PaymentsService(new CacheStore(), server, server);
             Assert.Equal(new[] { 2, 3, 1 }, (await service.GetPaymentsAsync("1")).Select(p => p.CheckNo));
+            await service.GetPaymentsAsync("12", checkType: 3);
 
             server.Answer = null;
             Assert.Equal(new[] { 2, 3, 1 }, (await service.GetPaymentsAsync("1")).Select(p => p.CheckNo));
             Assert.Empty(await service.GetPaymentsAsync("12"));
+            Assert.Empty(await service.GetPaymentsAsync("123"));
             Assert.Empty(await service.GetPaymentsAsync("1", checkType: 2));
         }
 

@@ -100,6 +100,15 @@ namespace ProducerAccessApp.Tests.Jobs
             var add = phone.Device.Item("callin_list", 0);
             Assert.Contains("HomeActivity \"Call In\"", add);
             Assert.Contains("call_in_account: Whitfield Farms North", add);
+
+            // A default module type the gin doesn't have: the other defaults still load, the spinner on its first type.
+            phone.Device.Back();
+            lock (phone.Server.State.Sync) phone.Server.State.CallInAccounts[2].DefaultModuleTypeCode = "XX";
+            phone.Device.Pull("callin_list");
+            var noType = phone.Device.Item("callin_list", 2);
+            Assert.Contains("call_in_account_block: Pivot 2", noType);
+            Assert.Contains("harvest_type_spinner [spinner]: Round Picker", noType);
+            Assert.Contains("seed_variety_spinner [spinner]: NG 4545 B2XF", noType);
         }
 
         [Fact]

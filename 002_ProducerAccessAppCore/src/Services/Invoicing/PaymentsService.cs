@@ -77,9 +77,9 @@ namespace ProducerAccessApp.Core.Services.Invoicing
             {
                 cType = checkType.Value.ToString();
             }
-            // Parts are joined with no separator, so producer "12" with check type 3 and producer
-            // "123" with none both end in "123".
-            return string.Format("com.cyleria.MemberAccessApp.PaymentsService.Payments_{0}{1}{2}{3}", 
+            // Parts are joined with a separator, so producer "12" with check type 3 and producer
+            // "123" with none get different keys.
+            return string.Format("com.cyleria.MemberAccessApp.PaymentsService.Payments_{0}_{1}_{2}_{3}", 
                                        producerId,
                                                  sDate,
                                                         eDate,

@@ -129,8 +129,8 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
                 // harvester.
                 Harvesters.Add(new Harvester {Description = "[Choose Harvester]"});
                 Harvesters.AddRange(options.Harvesters);
-                // Must run before SetAvailableHarvestingTypes, which dereferences ModuleType and
-                // would throw if it were still null.
+                // Must run before SetAvailableHarvestingTypes, which filters by the default
+                // ModuleType.
                 ResetDefaults();
                 SetAvailableHarvestingTypes();
                 InitializationComplete = true;
@@ -154,6 +154,8 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
         private void SetAvailableHarvestingTypes()
         {
             HarvestTypes.Clear();
+            // With no module type (a default code with no match) no harvest type is listed.
+            if (ModuleType == null) return;
             for (int i = 0; i < AllHarvestTypes.Count; i++)
             {
                 // Round and non-round harvest types are paired by the "Round" prefix of their
