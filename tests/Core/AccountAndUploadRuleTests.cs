@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using MemberAccess.Core.Models;
 using MemberAccess.Core.Models.Class;
@@ -53,13 +54,14 @@ namespace ProducerAccessApp.Tests.Core
         private class Services : IAccountsService, ICropYearsService, IProducersService
         {
             public Account Account;
-            public Task<IEnumerable<Account>> GetAccountsAsync(string producerId, int cropYear) => null;
+            public Dictionary<int, TaskCompletionSource<IEnumerable<Account>>> Loads = new();
+            public Task<IEnumerable<Account>> GetAccountsAsync(string producerId, int cropYear) => (Loads[cropYear] = new TaskCompletionSource<IEnumerable<Account>>()).Task;
             public Task<Account> GetAccountAsync(string producerId, long accountId) => Task.FromResult(Account);
             public Task<ScaleTicketSummary> GetScaleTicketSummaryAsync(string producerId, long accountId, SummaryType summaryType) => Task.FromResult<ScaleTicketSummary>(null);
             public Task<IEnumerable<ScaleTicket>> GetScaleTicketsAsync(string producerId, long accountId, SummaryType summaryType) => Task.FromResult<IEnumerable<ScaleTicket>>(null);
             public Task<ClassSummary> GetClassSummaryAsync(string producerId, long accountId, SummaryType summaryType) => Task.FromResult<ClassSummary>(null);
             public Task<int> GetCurrentCropYearAsync() => Task.FromResult(2024);
-            public Task<IEnumerable<int>> GetCropYearsAsync() => null;
+            public Task<IEnumerable<int>> GetCropYearsAsync() => Task.FromResult<IEnumerable<int>>(new[] { 2024, 2023, 2022 });
             public Task<IEnumerable<Producer>> GetProducersAsync(bool preferOffline) => null;
             public Task<Producer> GetCurrentProducerAsync() => Task.FromResult(new Producer { ProducerId = "1" });
             public Task SetCurrentProducerAsync(Producer producer) => Task.CompletedTask;
@@ -83,6 +85,24 @@ namespace ProducerAccessApp.Tests.Core
                 Assert.Equal(canChange, (bool)vm.CanChangeSummaryType);
                 Assert.Equal(canChange ? SummaryType.Today : SummaryType.YearToDate, (SummaryType)vm.SummaryType);
             }
+        }
+
+        [Fact]
+        public async Task Accounts_OfAYearPickedEarlier_ArrivingLate_AreDropped()
+        {
+            var s = new Services();
+            var vm = new AccountsViewModel(s, s, s, null);
+            await vm.Initialize();
+            vm.CropYear = 2023;
+            s.Loads[2023].SetResult(new[] { new Account { CropYear = 2023 } });
+            vm.CropYear = 2022;
+
+            s.Loads[2024].SetResult(new[] { new Account { CropYear = 2024 } });
+            Assert.Equal(2023, vm.Accounts.Single().CropYear);
+            Assert.True(vm.IsRefreshing);
+            s.Loads[2022].SetResult(new[] { new Account { CropYear = 2022 } });
+            Assert.Equal(2022, vm.Accounts.Single().CropYear);
+            Assert.False(vm.IsRefreshing);
         }
 
         private class Uploads : ICallInService

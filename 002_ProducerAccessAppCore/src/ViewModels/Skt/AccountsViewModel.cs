@@ -100,7 +100,10 @@ namespace ProducerAccessApp.Core.ViewModels.Skt
     private async Task Refresh()
     {
       IsRefreshing = true;
+      var cropYear = _cropYear;
       await LoadAccountList();
+      // The refresh of a year picked since then is still running; it ends the refreshing.
+      if (cropYear != _cropYear) return;
       IsRefreshing = false;
       // Set after the first completed load, not in Initialize.
       InitializationComplete = true;
@@ -108,7 +111,10 @@ namespace ProducerAccessApp.Core.ViewModels.Skt
 
     private async Task LoadAccountList()
     {
-      var accounts = await _accountService.GetAccountsAsync(_currentProducer.ProducerId, _cropYear);
+      var cropYear = _cropYear;
+      var accounts = await _accountService.GetAccountsAsync(_currentProducer.ProducerId, cropYear);
+      // An earlier year's accounts that arrive after another year was picked are dropped.
+      if (cropYear != _cropYear) return;
 
       // A null result from the service leaves the list empty instead of keeping the old year's
       // accounts.
