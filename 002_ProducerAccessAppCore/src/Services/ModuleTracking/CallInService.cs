@@ -149,6 +149,7 @@ namespace ProducerAccessApp.Core.Services.ModuleTracking
             if (_callInApi == null)
             {
                 var httpClient = _securityService.GetSecureHttpClient();
+                httpClient.BaseAddress = new Uri(_restConfig.ApiBase);
                 _callInApi = Refit.RestService.For<ICallInApi>(httpClient);
             }
 
