@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using MemberAccess.Core.Models;
 using MemberAccess.Core.Models.Class;
 using MemberAccess.Core.Models.Common;
+using MemberAccess.Core.Models.Invoicing;
 using MemberAccess.Core.Models.ModuleTracking;
 using MemberAccess.Core.Models.Skt;
 using MvvmCross.Core.ViewModels;
@@ -16,8 +18,11 @@ using MvvmCross.Plugins.Messenger;
 using ProducerAccessApp.Core.Models;
 using ProducerAccessApp.Core.Persistance;
 using ProducerAccessApp.Core.Services;
+using ProducerAccessApp.Core.Services.Invoicing;
 using ProducerAccessApp.Core.Services.ModuleTracking;
 using ProducerAccessApp.Core.Services.Skt;
+using ProducerAccessApp.Core.ViewModels.Invoicing;
+using ProducerAccessApp.Core.ViewModels.ModuleTracking;
 using ProducerAccessApp.Core.ViewModels.Skt;
 using ProducerAccessApp.Core.ViewModels.Skt.Parameters;
 using Stubs.Device;
@@ -103,6 +108,38 @@ namespace ProducerAccessApp.Tests.Core
             s.Loads[2022].SetResult(new[] { new Account { CropYear = 2022 } });
             Assert.Equal(2022, vm.Accounts.Single().CropYear);
             Assert.False(vm.IsRefreshing);
+        }
+
+        private class Lists : ICallInService, IModuleInfoService, IPaymentsService
+        {
+            public bool Down;
+            Task<T> Answer<T>(T value) => Down ? Task.FromException<T>(new HttpRequestException("down")) : Task.FromResult(value);
+            public Task<IEnumerable<CallInAccount>> GetCallInAccountsAsync(string producerId) => Answer<IEnumerable<CallInAccount>>(new[] { new CallInAccount() });
+            public Task<CallInAccount> GetCallInAccountAsync(string producerId, string accountId) => null;
+            public Task<GinCallInOptions> GetGinCallInOptions(int ginCode) => null;
+            public Task<UploadResult> AddCallIn(string producerId, CallIn callin) => null;
+            public Task<bool> TryUploadCallIn(string producerId, CallIn callIn) => null;
+            public Task<IEnumerable<ModuleInfoSummary>> GetModuleInfoSummariesAsync(string producerId) => Answer<IEnumerable<ModuleInfoSummary>>(new[] { new ModuleInfoSummary() });
+            public Task<List<PaymentInfo>> GetPaymentsAsync(string producerId, DateTime? startDate = null, DateTime? endDate = null, int? checkType = null) => Answer(new List<PaymentInfo> { new PaymentInfo() });
+        }
+
+        [Fact]
+        public async Task Refreshes_ThatFail_StopRefreshing_AndKeepTheList()
+        {
+            var s = new Services();
+            var lists = new Lists();
+            var callIns = new CallInAccountsViewModel(s, lists, new MvxMessengerHub(), null);
+            var modules = new ModuleInfoViewModel(s, lists);
+            var payments = new PaymentsViewModel(s, lists);
+            foreach (var (vm, list) in new (dynamic, System.Collections.ICollection)[] { (callIns, callIns.CallInAccounts), (modules, modules.ModuleInfoSummaries), (payments, payments.Payments) })
+            {
+                lists.Down = false;
+                await vm.Initialize();
+                lists.Down = true;
+                await Assert.ThrowsAsync<HttpRequestException>(() => ((IMvxAsyncCommand)vm.RefreshCommand).ExecuteAsync());
+                Assert.False((bool)vm.IsRefreshing);
+                Assert.Equal(1, list.Count);
+            }
         }
 
         private class Uploads : ICallInService

@@ -66,18 +66,22 @@ namespace ProducerAccessApp.Core.ViewModels.Invoicing
 
         private async Task Refresh()
         {
-            // The flag drives the pull-to-refresh indicator; it is set back to false only when the
-            // fetch succeeds.
+            // The flag drives the pull-to-refresh indicator; it is set back to false whether or not
+            // the fetch succeeds.
             IsRefreshing = true;
+            try
+            {
+                var allPayments = await _paymentsService.GetPaymentsAsync(_currentProducer.ProducerId);
 
-            var allPayments = await _paymentsService.GetPaymentsAsync(_currentProducer.ProducerId);
-
-            // The list is cleared and refilled in place rather than replaced, because the property
-            // has a private setter and raises no change notification.
-            Payments.Clear();
-            Payments.AddRange(allPayments);
-
-            IsRefreshing = false;
+                // The list is cleared and refilled in place rather than replaced, because the property
+                // has a private setter and raises no change notification.
+                Payments.Clear();
+                Payments.AddRange(allPayments);
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
 
         }
     }

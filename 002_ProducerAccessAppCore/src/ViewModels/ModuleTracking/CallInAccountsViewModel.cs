@@ -84,18 +84,24 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
         private async Task Refresh()
         {
             IsRefreshing = true;
-            // Cleared before the fetch, so the list is empty while the request is in flight and
-            // stays empty if the service returns null.
-            CallInAccounts.Clear();
-            if (_currentProducer != null)
+            try
             {
-                var callInAccounts = await _callInService.GetCallInAccountsAsync(_currentProducer.ProducerId);
-                if (callInAccounts != null)
+                if (_currentProducer != null)
                 {
-                    CallInAccounts.AddRange(callInAccounts);
+                    var callInAccounts = await _callInService.GetCallInAccountsAsync(_currentProducer.ProducerId);
+                    // Cleared once the fetch returns, so overlapping refreshes don't both add theirs and a
+                    // failed fetch keeps the list; a null result leaves it empty.
+                    CallInAccounts.Clear();
+                    if (callInAccounts != null)
+                    {
+                        CallInAccounts.AddRange(callInAccounts);
+                    }
                 }
             }
-            IsRefreshing = false;
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
 
         /// <summary>

@@ -60,18 +60,24 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
         private async Task Refresh()
         {
             IsRefreshing = true;
-            // Cleared first so a refresh replaces the summaries rather than appending to them; a
-            // null result leaves the list empty.
-            ModuleInfoSummaries.Clear();
-            if (_currentProducer != null)
+            try
             {
-                var callInAccounts = await _moduleInfoService.GetModuleInfoSummariesAsync(_currentProducer.ProducerId);
-                if (callInAccounts != null)
+                if (_currentProducer != null)
                 {
-                    ModuleInfoSummaries.AddRange(callInAccounts);
+                    var callInAccounts = await _moduleInfoService.GetModuleInfoSummariesAsync(_currentProducer.ProducerId);
+                    // Cleared once the fetch returns, so a refresh replaces the summaries rather than
+                    // appending to them and a failed fetch keeps them; a null result leaves the list empty.
+                    ModuleInfoSummaries.Clear();
+                    if (callInAccounts != null)
+                    {
+                        ModuleInfoSummaries.AddRange(callInAccounts);
+                    }
                 }
             }
-            IsRefreshing = false;
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
     }
 }
