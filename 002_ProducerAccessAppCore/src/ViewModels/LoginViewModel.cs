@@ -51,9 +51,10 @@ namespace ProducerAccessApp.Core.ViewModels
 			if (await _securityService.IsLoggedInAsync())
 			{
                 await _navigationService.Navigate<HomeViewModel>();
-				// The view closes itself after navigating, but the connectivity hook below still
-				// gets attached.
+				// The view closes itself after navigating, before the connectivity hook below is
+				// attached.
 				Close(this);
+				return;
 			}
 
 			SetupConnectivityCheck();
@@ -107,6 +108,7 @@ namespace ProducerAccessApp.Core.ViewModels
 				ChangePresentation(new LoginSuccessfulPresentationHint());
 
                 await _navigationService.Navigate<AccountsViewModel>();
+				CrossConnectivity.Current.ConnectivityChanged -= Current_ConnectivityChanged;
 				Close(this);
 			}
 			else
@@ -118,8 +120,7 @@ namespace ProducerAccessApp.Core.ViewModels
 		void SetupConnectivityCheck()
 		{
 			SetLoginCanRun(CrossConnectivity.Current.IsConnected);
-			// The handler is never detached, so the event source keeps this view model alive and
-			// it keeps updating ErrorMessage.
+			// Detached when a login closes this view model.
 			CrossConnectivity.Current.ConnectivityChanged += Current_ConnectivityChanged;
 		}
 

@@ -187,9 +187,9 @@ namespace ProducerAccessApp.Core.Services.Skt
                 }
                 catch
                 {
-                    // A failed client build returns null and leaves the field unset, so the next
-                    // call retries; the caller then fails when it calls the API.
-                    return null;
+                    // A failed client build reaches the caller and leaves the field unset, so the
+                    // next call retries.
+                    throw;
                 }
             }
 

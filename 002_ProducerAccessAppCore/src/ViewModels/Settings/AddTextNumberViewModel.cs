@@ -59,8 +59,7 @@ namespace ProducerAccessApp.Core.ViewModels.Settings
       // Validation fills Errors, so the view shows the messages when this returns false.
       if (Validate())
       {
-        // Set through the field, so no change notification is raised for Running.
-        _addNumberCommandStatus = CommandStatus.Running;
+        AddNumberCommandStatus = CommandStatus.Running;
 
         try
         {
