@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -134,6 +136,14 @@ namespace ProducerAccessApp.Tests.Jobs
             device.Item("harvest_type_spinner", 0);
             device.NoGps();
             Assert.Contains("snackbar: Unable to retrieve location", device.Tap("locate_button"));
+            // Back from another screen the view is made again, its bindings set while the message is held.
+            var log = new StringWriter();
+            var listener = new TextWriterTraceListener(log);
+            Trace.Listeners.Add(listener);
+            device.Item("menu_items", 0);
+            Assert.Contains("locationStatusIcon [image ic_location_error", device.Back());
+            Trace.Listeners.Remove(listener);
+            Assert.DoesNotContain("Problem seen during binding execution", log.ToString());
             device.Gps(33.58, -101.85, 12);
             Assert.Contains("ic_location_located", device.Tap("locate_button"));
 

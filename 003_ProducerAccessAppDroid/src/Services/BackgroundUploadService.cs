@@ -73,16 +73,21 @@ namespace ProducerAccessApp.Droid.Services
             // The upload runs off the main thread, so OnStartCommand returns immediately.
             Task.Run(async () =>
             {
-                var success = await _uploadQueueService?.TryUploadItemsAsync();
-                // On failure the alarm is left in place, so another attempt follows about every
-                // fifteen minutes.
-                if (success)
+                try
                 {
-                    CancelUploadAlarm(this);
+                    var success = await _uploadQueueService?.TryUploadItemsAsync();
+                    // On failure the alarm is left in place, so another attempt follows about every
+                    // fifteen minutes.
+                    if (success)
+                    {
+                        CancelUploadAlarm(this);
+                    }
                 }
-
-                //stop the service when it's done (it will be restarted by the alarm if it is needed again)
-                StopSelf();
+                finally
+                {
+                    //stop the service when it's done, or failed (it will be restarted by the alarm if it is needed again)
+                    StopSelf();
+                }
             });
         }
 

@@ -113,8 +113,9 @@ namespace ProducerAccessApp.Droid.Services
 
                     var dataString = jsonData.ToString();
 
-                    // Not awaited, so the catch only covers synchronous failures.
-                    notificationDataService.ProcessNotificationDataAsync(dataString);
+                    // Not awaited: the catch covers synchronous failures, the continuation later ones.
+                    notificationDataService.ProcessNotificationDataAsync(dataString)
+                        .ContinueWith(t => Log.Error("notificationDataProcess", t.Exception.InnerException.Message), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception ex)
                 {

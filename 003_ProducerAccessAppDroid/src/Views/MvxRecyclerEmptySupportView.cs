@@ -57,6 +57,8 @@ namespace ProducerAccessApp.Droid.Views
 
         public override void SetAdapter(Android.Support.V7.Widget.RecyclerView.Adapter adapter)
         {
+            // The observer leaves the old adapter before it joins the new one.
+            if (_emptyObserver != null) GetAdapter()?.UnregisterAdapterDataObserver(_emptyObserver);
             base.SetAdapter(adapter);
             // One observer is created once and reused for every later adapter. A null adapter
             // skips registration.

@@ -56,6 +56,7 @@ namespace Android.Views
         public virtual bool Enabled { get; set; } = true;
         public bool Clickable { get; set; }
         public float Alpha { get; set; } = 1f;
+        public float TranslationX { get; set; }
         public float TranslationY { get; set; }
         public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }

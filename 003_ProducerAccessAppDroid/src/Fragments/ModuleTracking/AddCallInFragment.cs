@@ -162,8 +162,9 @@ namespace ProducerAccessApp.Droid.Fragments.ModuleTracking
             set
             {
                 _locationErrorMessage = value;
-                // A null or empty message clears the stored value without showing anything.
-                if (!string.IsNullOrEmpty(_locationErrorMessage))
+                // A null or empty message clears the stored value without showing anything, and so
+                // does one bound before the view exists.
+                if (!string.IsNullOrEmpty(_locationErrorMessage) && View != null)
                 {
                     Snackbar.Make(View.Parent as ViewGroup, _locationErrorMessage, Snackbar.LengthLong)
                             .SetDefaultTheme(Context).Show();
@@ -177,8 +178,9 @@ namespace ProducerAccessApp.Droid.Fragments.ModuleTracking
             set
             {
                 _addCallInMessage = value;
-                // A null or empty message is stored but shows no snackbar.
-                if (!string.IsNullOrEmpty(_addCallInMessage))
+                // A null or empty message is stored but shows no snackbar, nor does one bound before
+                // the view exists.
+                if (!string.IsNullOrEmpty(_addCallInMessage) && View != null)
                 {
                     Snackbar.Make(View.Parent as ViewGroup, _addCallInMessage, Snackbar.LengthLong)
                             .SetDefaultTheme(Context).Show();

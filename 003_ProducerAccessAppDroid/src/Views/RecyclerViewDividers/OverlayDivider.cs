@@ -102,7 +102,7 @@ namespace ProducerAccessApp.Droid.Views.RecyclerViewDividers
                 if (parent.GetChildAdapterPosition(child) != parent.GetAdapter().ItemCount - 1)
                 {
                     RecyclerView.LayoutParams @params = child.LayoutParameters as RecyclerView.LayoutParams;
-                    int right = child.Right + @params.RightMargin + Convert.ToInt32(Math.Round(child.TranslationY));
+                    int right = child.Right + @params.RightMargin + Convert.ToInt32(Math.Round(child.TranslationX));
                     // The line's width comes from the drawable's intrinsic height and runs
                     // leftward from the right edge.
                     int left = right - _divider.IntrinsicHeight;
