@@ -56,8 +56,10 @@ namespace ProducerAccessApp.Tests.Core
             Assert.Equal((2023, 12, 1234, false), (y, g, no, reversed));
         }
 
-        private class Services : IAccountsService, ICropYearsService, IProducersService
+        private class Services : IAccountsService, ICropYearsService, IProducersService, IStatementsService
         {
+            public Dictionary<int, TaskCompletionSource<IEnumerable<StatementSummary>>> Statements = new();
+            public Task<IEnumerable<StatementSummary>> GetStatementsAsync(string producerId, int cropYear) => (Statements[cropYear] = new TaskCompletionSource<IEnumerable<StatementSummary>>()).Task;
             public Account Account;
             public Dictionary<int, TaskCompletionSource<IEnumerable<Account>>> Loads = new();
             public Task<IEnumerable<Account>> GetAccountsAsync(string producerId, int cropYear) => (Loads[cropYear] = new TaskCompletionSource<IEnumerable<Account>>()).Task;
@@ -93,7 +95,7 @@ namespace ProducerAccessApp.Tests.Core
         }
 
         [Fact]
-        public async Task Accounts_OfAYearPickedEarlier_ArrivingLate_AreDropped()
+        public async Task AccountsAndStatements_OfAYearPickedEarlier_ArrivingLate_AreDropped()
         {
             var s = new Services();
             var vm = new AccountsViewModel(s, s, s, null);
@@ -108,6 +110,13 @@ namespace ProducerAccessApp.Tests.Core
             s.Loads[2022].SetResult(new[] { new Account { CropYear = 2022 } });
             Assert.Equal(2022, vm.Accounts.Single().CropYear);
             Assert.False(vm.IsRefreshing);
+
+            var statements = new StatementsViewModel(s, s, s);
+            await statements.Initialize();
+            statements.CropYear = 2023;
+            s.Statements[2023].SetResult(new[] { new StatementSummary { CropYear = 2023 } });
+            s.Statements[2024].SetResult(new[] { new StatementSummary { CropYear = 2024 } });
+            Assert.Equal(2023, statements.Statements.Single().CropYear);
         }
 
         private class Lists : ICallInService, IModuleInfoService, IPaymentsService

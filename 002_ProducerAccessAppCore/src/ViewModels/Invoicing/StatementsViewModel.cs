@@ -72,7 +72,10 @@ namespace ProducerAccessApp.Core.ViewModels.Invoicing
         private async Task Refresh()
         {
             IsRefreshing = true;
-            var statements = await _statementsService.GetStatementsAsync(_currentProducer.ProducerId, _cropYear);
+            var cropYear = _cropYear;
+            var statements = await _statementsService.GetStatementsAsync(_currentProducer.ProducerId, cropYear);
+            // A year picked since then has its own refresh running: it shows its statements and ends the refreshing.
+            if (cropYear != _cropYear) return;
             Statements.Clear();
             if (statements != null)
                 Statements.AddRange(statements);
