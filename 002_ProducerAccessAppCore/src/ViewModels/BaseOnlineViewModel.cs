@@ -8,7 +8,7 @@ namespace ProducerAccessApp.Core.ViewModels
 
 	public abstract class BaseOnlineViewModel : MvxViewModel, IOnlineViewModel
 	{
-		bool _initalizationComplete;
+		bool _initializationComplete;
 
 		protected BaseOnlineViewModel()
 		{
@@ -24,9 +24,9 @@ namespace ProducerAccessApp.Core.ViewModels
 
 		public bool InitializationComplete
 		{
-			get { return _initalizationComplete; }
+			get { return _initializationComplete; }
 			// Protected so only the derived view model marks when its own loading has finished.
-			protected set { SetProperty(ref _initalizationComplete, value); }
+			protected set { SetProperty(ref _initializationComplete, value); }
 		}
 
 		public void ShowMenu()

@@ -12,7 +12,7 @@ namespace ProducerAccessApp.Core.ViewModels
 	/// </summary>
 	public abstract class BaseOnlineViewModel<TInit> : MvxViewModel<TInit>, IOnlineViewModel
 	{
-		bool _initalizationComplete;
+		bool _initializationComplete;
 
 		protected BaseOnlineViewModel()
 		{
@@ -26,8 +26,8 @@ namespace ProducerAccessApp.Core.ViewModels
 
 		public bool InitializationComplete
 		{
-			get { return _initalizationComplete; }
-			protected set { SetProperty(ref _initalizationComplete, value); }
+			get { return _initializationComplete; }
+			protected set { SetProperty(ref _initializationComplete, value); }
 		}
 
 		public void ShowMenu()
