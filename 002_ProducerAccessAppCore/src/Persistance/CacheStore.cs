@@ -100,7 +100,7 @@ namespace ProducerAccessApp.Core.Persistance
 
             return fetchResult;
         }
-        public async Task<T> FetchOrGetObjectAsync<T>(string key, Func<Task<T>> fetchFunc, TimeSpan? fetchTimeout = null, DateTimeOffset? absoluteEpiration = null)
+        public async Task<T> FetchOrGetObjectAsync<T>(string key, Func<Task<T>> fetchFunc, TimeSpan? fetchTimeout = null, DateTimeOffset? absoluteExpiration = null)
         {
             T result;
 
@@ -115,7 +115,7 @@ namespace ProducerAccessApp.Core.Persistance
                 }
                 var res = prevTask.Result;
                 // update cache
-                InsertObjectAsync<T>(key, res, absoluteEpiration).Wait();
+                InsertObjectAsync<T>(key, res, absoluteExpiration).Wait();
                 return res;
             });
 

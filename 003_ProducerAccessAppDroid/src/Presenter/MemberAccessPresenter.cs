@@ -28,7 +28,7 @@ namespace ProducerAccessApp.Droid.Presenter
     /// </summary>
     public class MemberAccessPresenter : MvxAppCompatViewPresenter, ICurrentViewModelService
     {
-        public MemberAccessPresenter(System.Collections.Generic.IEnumerable<System.Reflection.Assembly> AndroidViewAssemblies) : base(AndroidViewAssemblies)
+        public MemberAccessPresenter(System.Collections.Generic.IEnumerable<System.Reflection.Assembly> androidViewAssemblies) : base(androidViewAssemblies)
         {
         }
 

@@ -96,10 +96,10 @@ namespace ProducerAccessApp.Core.Services.ModuleTracking
 
             // Here the cache is tried before the network, unlike the accounts, so options are
             // fetched only when missing or expired.
-            var gci = (await _cacheStore.GetOrFetchObjectAsync(key, () => GetCallInApi().GetGinCallInOptions(ginCode),
+            var ginCallInOptions = (await _cacheStore.GetOrFetchObjectAsync(key, () => GetCallInApi().GetGinCallInOptions(ginCode),
                 expiresAt: DateTimeOffset.Now.AddDays(_cacheMaxDays)).ConfigureAwait(false)).Data;
 
-            return gci;
+            return ginCallInOptions;
         }
 
         /// <summary>

@@ -79,10 +79,10 @@ namespace ProducerAccessApp.Core.Services.Skt
         /// <returns>Account</returns>
         public async Task<Account> GetAccountAsync(string producerId, long accountId)
         {
-            int cropYear, pFarm, pDist, pSer;
+            int cropYear, ginCode, accountNo, lotNo;
             // The crop year is taken from the account ID itself, so the right yearly list is found
             // without a separate parameter.
-            Account.SplitAccountId(accountId, out cropYear, out pFarm, out pDist, out pSer);
+            Account.SplitAccountId(accountId, out cropYear, out ginCode, out accountNo, out lotNo);
 
             string key = GetAccountsCacheKey(producerId, cropYear);
 
@@ -165,13 +165,13 @@ namespace ProducerAccessApp.Core.Services.Skt
             string key = String.Format(_classSummaryKeyFormat, producerId, accountId, summaryType);
 
             // Pass the key, method to search
-            var cset = await _cacheStore.FetchOrGetObjectAsync(
+            var classSummary = await _cacheStore.FetchOrGetObjectAsync(
                 key,
                 () => GetAccountsApi().GetClassSummary(producerId, accountId, summaryType),
                 expiresAt: DateTimeOffset.Now.AddDays(_accountsCacheMaxDays)); // No need to configure await, since this is in a ViewModel's task (UI)
 
             // May be null when nothing was fetched or cached.
-            return cset;
+            return classSummary;
         }
 
         private IAccountsApi GetAccountsApi()

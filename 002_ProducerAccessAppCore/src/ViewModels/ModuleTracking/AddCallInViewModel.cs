@@ -79,7 +79,7 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
             LocationStatus = LocationStatus.NotRequested;
 
 
-            InitalizeValidator();
+            InitializeValidator();
 
         }
 
@@ -110,13 +110,12 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
 
         public override async Task Initialize()
         {
-            var accountParm = _accountParameter;
             // Guards against reloading the option lists, which are appended to rather than
             // replaced and would duplicate on a second pass.
             if (!InitializationComplete)
             {
                 _producer = await _producerService.GetCurrentProducerAsync();
-                CallInAccount = await _callInService.GetCallInAccountAsync(_producer.ProducerId, accountParm.AccountId);
+                CallInAccount = await _callInService.GetCallInAccountAsync(_producer.ProducerId, _accountParameter.AccountId);
                 var options = await _callInService.GetGinCallInOptions(CallInAccount.GinCode);
                 AllHarvestTypes = options.HarvestTypes.ToList();
                 ModuleTypes.AddRange(options.ModuleTypes);
@@ -472,7 +471,7 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
             }
         }
 
-        private void InitalizeValidator()
+        private void InitializeValidator()
         {
             _validator = new ValidationHelper();
             // The count rules come in pairs that switch on RecordModulePiecesCount: one message

@@ -64,13 +64,13 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
             {
                 if (_currentProducer != null)
                 {
-                    var callInAccounts = await _moduleInfoService.GetModuleInfoSummariesAsync(_currentProducer.ProducerId);
+                    var moduleInfoSummaries = await _moduleInfoService.GetModuleInfoSummariesAsync(_currentProducer.ProducerId);
                     // Cleared once the fetch returns, so a refresh replaces the summaries rather than
                     // appending to them and a failed fetch keeps them; a null result leaves the list empty.
                     ModuleInfoSummaries.Clear();
-                    if (callInAccounts != null)
+                    if (moduleInfoSummaries != null)
                     {
-                        ModuleInfoSummaries.AddRange(callInAccounts);
+                        ModuleInfoSummaries.AddRange(moduleInfoSummaries);
                     }
                 }
             }

@@ -33,12 +33,12 @@ namespace ProducerAccessApp.Core.ViewModels.Settings
       InitializeValidator();
     }
 
-    private string _phoneNumber;
+    private string _mobileNumber;
 
     public string MobileNumber
     {
-      get { return _phoneNumber; }
-      set { SetProperty(ref _phoneNumber, value); }
+      get { return _mobileNumber; }
+      set { SetProperty(ref _mobileNumber, value); }
     }
     
     public ObservableDictionary<string, string> Errors { get; private set; }

@@ -74,18 +74,17 @@ namespace ProducerAccessApp.Core.ViewModels.Skt
     public override async Task Initialize()
     {
       _summaryType = SummaryType.YearToDate;
-      int cropYear, accountId, sequence, accountNameSequence;
+      int cropYear, ginCode, accountNo, lotNo;
 
       // The crop year is taken from the account id itself, so the check below needs no network
       // call for the account.
-      Account.SplitAccountId(_accountParameters.AccountId, out cropYear, out accountId, out sequence, out accountNameSequence);
+      Account.SplitAccountId(_accountParameters.AccountId, out cropYear, out ginCode, out accountNo, out lotNo);
 
-      var accountIdCropYear = cropYear;
       var currentCropYear = await _cropYearsService.GetCurrentCropYearAsync();
 
       // Only accounts in the current crop year can show today or yesterday; older years stay on
       // year to date.
-      CanChangeSummaryType = accountIdCropYear == currentCropYear;
+      CanChangeSummaryType = cropYear == currentCropYear;
       _currentProducer = await _producersService.GetCurrentProducerAsync();
 
       // The producer must be loaded before this call and before Reload, which both use its

@@ -59,24 +59,21 @@ namespace ProducerAccessApp.Core.ViewModels.Skt
     {
       base.ReloadFromBundle(state);
 
-      var summaryParametersstring = state.Data[_summaryParametersKey];
-      _summaryParameters = _jsonSerializer.DeserializeObject<AccountSummaryParameters>(summaryParametersstring);
+      var summaryParametersString = state.Data[_summaryParametersKey];
+      _summaryParameters = _jsonSerializer.DeserializeObject<AccountSummaryParameters>(summaryParametersString);
     }
 
     public override async Task Initialize()
     {
       // AccountSummaryParameters derives from AccountParameters, so the same object serves as
       // both.
-      var accountParameters = _summaryParameters;
-
-      _accountParameters = accountParameters;
+      _accountParameters = _summaryParameters;
       _currentProducer = await _producersService.GetCurrentProducerAsync();
       Account = await _accountsService.GetAccountAsync(_currentProducer.ProducerId, _accountParameters.AccountId);
+      var currentCropYear = await _cropYearsService.GetCurrentCropYearAsync();
       // Unlike the summary screen, the crop year here comes from the loaded account rather than
       // from the account id.
-      var accountIdCropYear = Account.CropYear;
-      var currentCropYear = await _cropYearsService.GetCurrentCropYearAsync();
-      CanChangeSummaryType = accountIdCropYear == currentCropYear;
+      CanChangeSummaryType = Account.CropYear == currentCropYear;
 
       // Starts on the summary type passed in, even if that is today or yesterday for a past crop
       // year.

@@ -147,8 +147,8 @@ namespace ProducerAccessApp.Droid.Fragments.ModuleTracking
                     var color = ContextCompat.GetColor(Context, _locationStatusIconTintColorId);
                     // Rebuilding the color from its RGB parts makes it fully opaque, whatever
                     // alpha the resource had.
-                    Color red = Color.Rgb(Color.GetRedComponent(color), Color.GetGreenComponent(color), Color.GetBlueComponent(color));
-                    _locationStatusIcon.SetColorFilter(red);
+                    Color opaqueColor = Color.Rgb(Color.GetRedComponent(color), Color.GetGreenComponent(color), Color.GetBlueComponent(color));
+                    _locationStatusIcon.SetColorFilter(opaqueColor);
                 }
                 catch (Exception)
                 {

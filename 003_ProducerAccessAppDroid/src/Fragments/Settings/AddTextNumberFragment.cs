@@ -13,8 +13,6 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
     using ProducerAccessApp.Core.ViewModels.Settings;
     using ProducerAccessApp.Droid.Extensions;
 
-    using MvxViewModel = ProducerAccessApp.Core.ViewModels.Settings.AddTextNumberViewModel;
-
     /// <summary>
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
     /// the previous screen.
@@ -41,7 +39,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
         {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            MvxFluentBindingDescriptionSet<AddTextNumberFragment, MvxViewModel> set = this.CreateBindingSet<AddTextNumberFragment, MvxViewModel>();
+            MvxFluentBindingDescriptionSet<AddTextNumberFragment, AddTextNumberViewModel> set = this.CreateBindingSet<AddTextNumberFragment, AddTextNumberViewModel>();
             // Each status change from the view model runs the setter below, which shows the result
             // message.
             set.Bind(this).For(f => f.AddCommandStatus).To(vm => vm.AddNumberCommandStatus);

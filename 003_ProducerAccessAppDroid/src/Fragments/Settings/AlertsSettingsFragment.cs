@@ -11,8 +11,6 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
     using ProducerAccessApp.Core.ViewModels.Settings;
     using ProducerAccessApp.Droid.Extensions;
 
-    using MvxViewModel = ProducerAccessApp.Core.ViewModels.Settings.AlertsSettingsViewModel;
-
     /// <summary>
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
     /// the previous screen.
@@ -44,7 +42,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
         {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            MvxFluentBindingDescriptionSet<AlertsSettingsFragment, MvxViewModel> set = this.CreateBindingSet<AlertsSettingsFragment, MvxViewModel>();
+            MvxFluentBindingDescriptionSet<AlertsSettingsFragment, AlertsSettingsViewModel> set = this.CreateBindingSet<AlertsSettingsFragment, AlertsSettingsViewModel>();
             set.Bind(this).For(f => f.SaveMessage).To(vm => vm.SaveMessage);
             set.Apply();
 

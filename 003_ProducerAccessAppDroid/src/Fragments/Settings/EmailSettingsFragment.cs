@@ -11,8 +11,6 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
     using ProducerAccessApp.Core.ViewModels.Settings;
     using ProducerAccessApp.Droid.Extensions;
 
-    using MvxViewModel = ProducerAccessApp.Core.ViewModels.Settings.EmailSettingsViewModel;
-
     /// <summary>
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
     /// the previous screen.
@@ -45,7 +43,7 @@ namespace ProducerAccessApp.Droid.Fragments.Settings
         {
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            MvxFluentBindingDescriptionSet<EmailSettingsFragment, MvxViewModel> set = this.CreateBindingSet<EmailSettingsFragment, MvxViewModel>();
+            MvxFluentBindingDescriptionSet<EmailSettingsFragment, EmailSettingsViewModel> set = this.CreateBindingSet<EmailSettingsFragment, EmailSettingsViewModel>();
             set.Bind(this).For(f => f.SaveMessage).To(vm => vm.SaveMessage);
             set.Apply();
 

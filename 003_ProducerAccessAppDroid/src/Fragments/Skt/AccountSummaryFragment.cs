@@ -12,7 +12,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
     using MvvmCross.Binding.BindingContext;
     using MvvmCross.Droid.Views.Attributes;
 
-    using MvxViewModel = ProducerAccessApp.Core.ViewModels.Skt.AccountSummaryViewModel;
+    using ProducerAccessApp.Core.ViewModels.Skt;
 
     /// <summary>
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
@@ -20,7 +20,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
     /// </summary>
     [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.container_content, AddToBackStack = true)]
     [Register("AccountSummaryFragment")]
-    public class AccountSummaryFragment : BaseOnlineFragment<Core.ViewModels.Skt.AccountSummaryViewModel>,
+    public class AccountSummaryFragment : BaseOnlineFragment<AccountSummaryViewModel>,
                                           IDialogInterfaceOnClickListener
     {
         /// <summary>
@@ -47,7 +47,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
         {
             Android.Views.View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            MvxFluentBindingDescriptionSet<AccountSummaryFragment, MvxViewModel> set = this.CreateBindingSet<AccountSummaryFragment, MvxViewModel>();
+            MvxFluentBindingDescriptionSet<AccountSummaryFragment, AccountSummaryViewModel> set = this.CreateBindingSet<AccountSummaryFragment, AccountSummaryViewModel>();
             // The filter menu item follows the view model's CanChangeSummaryType through this
             // one-way binding.
             set.Bind(this).For(v => v.CanChangeSummaryType).To(vm => vm.CanChangeSummaryType);

@@ -12,7 +12,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
     using MvvmCross.Binding.BindingContext;
     using MvvmCross.Droid.Views.Attributes;
 
-    using MvxViewModel = ProducerAccessApp.Core.ViewModels.Skt.ScaleTicketsViewModel;
+    using ProducerAccessApp.Core.ViewModels.Skt;
 
     /// <summary>
     /// Shown inside the home screen's content frame and added to the back stack, so Back returns to
@@ -20,7 +20,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
     /// </summary>
     [MvxFragmentPresentation(typeof(Core.ViewModels.HomeViewModel), Resource.Id.container_content, AddToBackStack = true)]
     [Register("ScaleTicketsFragment")]
-    public class ScaleTicketsFragment : BaseOnlineListWithEmptySupportFragment<Core.ViewModels.Skt.ScaleTicketsViewModel>,
+    public class ScaleTicketsFragment : BaseOnlineListWithEmptySupportFragment<ScaleTicketsViewModel>,
                                         IDialogInterfaceOnClickListener
     {
         /// <summary>
@@ -49,7 +49,7 @@ namespace ProducerAccessApp.Droid.Fragments.Skt
         {
             Android.Views.View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            MvxFluentBindingDescriptionSet<ScaleTicketsFragment, MvxViewModel> set = this.CreateBindingSet<ScaleTicketsFragment, MvxViewModel>();
+            MvxFluentBindingDescriptionSet<ScaleTicketsFragment, ScaleTicketsViewModel> set = this.CreateBindingSet<ScaleTicketsFragment, ScaleTicketsViewModel>();
             // The filter menu item follows the view model's CanChangeSummaryType through this
             // one-way binding.
             set.Bind(this).For(v => v.CanChangeSummaryType).To(vm => vm.CanChangeSummaryType);
