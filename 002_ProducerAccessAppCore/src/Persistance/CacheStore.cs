@@ -25,15 +25,13 @@ namespace ProducerAccessApp.Core.Persistance
                 // entry exists; any failure returns default data with no timestamp.
                 var dateCreated = await _cache.GetCreatedAt(key);
 
-                var entry = new GetResult<T>()
+                return new GetResult<T>()
                 {
                     CachedTimestamp = dateCreated,
                     Data = dateCreated.HasValue ? await _cache.GetObject<T>(key) : default(T)
                 };
-
-                return entry;
             }
-            catch(System.Exception ex)
+            catch(System.Exception)
             {
                 return new GetResult<T> { Data = default(T) };
             }
@@ -92,7 +90,7 @@ namespace ProducerAccessApp.Core.Persistance
                 fetchResult.Data = await taskRes;
                 fetchResult.FetchError = false;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 fetchResult.FetchError = true;
             }

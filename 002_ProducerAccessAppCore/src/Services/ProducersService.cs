@@ -149,8 +149,7 @@ namespace ProducerAccessApp.Core.Services
 
             try
             {
-                var producerApi = RestService.For<IProducersApi>(httpClient);
-                return producerApi;
+                return RestService.For<IProducersApi>(httpClient);
             }
             catch
             {

@@ -57,9 +57,8 @@ namespace ProducerAccessApp.Droid.Presenter
         /// </summary>
         public override void ChangePresentation(MvxPresentationHint hint)
         {
-            if (hint is ClearBackStackHint)
+            if (hint is ClearBackStackHint clearHint)
             {
-                var clearHint = hint as ClearBackStackHint;
                 ClearHistory(clearHint.StopAtFirstView);
             }
             else if (hint is LogoutPresentationHint)
@@ -75,9 +74,9 @@ namespace ProducerAccessApp.Droid.Presenter
         protected override void ShowFragment(System.Type view, MvxFragmentPresentationAttribute attribute, MvxViewModelRequest request)
         {
             // Closes the navigation menu before a new fragment replaces the content.
-            if (CurrentActivity is HomeActivity)
+            if (CurrentActivity is HomeActivity homeActivity)
             {
-                (CurrentActivity as HomeActivity)?.CloseNavigationMenu();
+                homeActivity.CloseNavigationMenu();
             }
 
             base.ShowFragment(view, attribute, request);
@@ -115,9 +114,9 @@ namespace ProducerAccessApp.Droid.Presenter
         private void ClearHistory(bool stopAtFirstView = true)
         {
             var currentActivity = GetTopActivity();
-            if (currentActivity is AppCompatActivity)
+            if (currentActivity is AppCompatActivity appCompatActivity)
             {
-                var fragmentManager = ((AppCompatActivity)currentActivity).SupportFragmentManager;
+                var fragmentManager = appCompatActivity.SupportFragmentManager;
                 if (!stopAtFirstView)
                 {
                     fragmentManager.PopBackStack(null, (int)PopBackStackFlags.Inclusive);
@@ -175,9 +174,9 @@ namespace ProducerAccessApp.Droid.Presenter
                 var activity = GetTopActivity();
                 if (activity is HomeActivity)
                 {
-                    if (activity is AppCompatActivity)
+                    if (activity is AppCompatActivity appCompatActivity)
                     {
-                        var fragmentManager = ((AppCompatActivity)activity).SupportFragmentManager;
+                        var fragmentManager = appCompatActivity.SupportFragmentManager;
                         var topStackPosition = fragmentManager.BackStackEntryCount - 1;
                         if (topStackPosition >= 0)
                         {
@@ -198,9 +197,9 @@ namespace ProducerAccessApp.Droid.Presenter
                         }
                     }
                 }
-                else if (activity is IMvxView)
+                else if (activity is IMvxView view)
                 {
-                    return (activity as IMvxView).ViewModel;
+                    return view.ViewModel;
                 }
 
                 return null;

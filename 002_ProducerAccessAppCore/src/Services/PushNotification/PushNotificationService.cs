@@ -106,7 +106,6 @@ namespace ProducerAccessApp.Core.Services.PushNotification
 
         public async Task EnsureRegistrationUploadedAsync()
         {
-            var cacheItem = await _cacheStore.GetObjectAsync<bool>(_pushRegistrationUploadedKey).ConfigureAwait(false);
             var registration = await GetRegistrationAsync().ConfigureAwait(false);
 
             // Uploads whenever logged in and a registration exists, regardless of the stored

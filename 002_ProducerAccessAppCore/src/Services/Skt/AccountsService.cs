@@ -180,17 +180,9 @@ namespace ProducerAccessApp.Core.Services.Skt
             {
                 var httpClient = _securityService.GetSecureHttpClient();
                 httpClient.BaseAddress = new Uri(_restConfig.ApiBase);
-
-                try
-                {
-                    _accountsApi = Refit.RestService.For<IAccountsApi>(httpClient);
-                }
-                catch
-                {
-                    // A failed client build reaches the caller and leaves the field unset, so the
-                    // next call retries.
-                    throw;
-                }
+                // A failed client build reaches the caller and leaves the field unset, so the
+                // next call retries.
+                _accountsApi = Refit.RestService.For<IAccountsApi>(httpClient);
             }
 
             return _accountsApi;

@@ -22,7 +22,7 @@ namespace ProducerAccessApp.Core.ViewModels.Invoicing
 
             _paymentsService = paymentsService;
 
-            Payments = new MvvmCross.Core.ViewModels.MvxObservableCollection<PaymentInfo>();
+            Payments = new MvxObservableCollection<PaymentInfo>();
         }
 
         public override async Task Initialize()

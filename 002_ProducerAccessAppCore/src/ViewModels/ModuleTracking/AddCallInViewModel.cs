@@ -423,9 +423,8 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
                 }
                 LocationStatus = LocationStatus.Located;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var err = ex.Message;
                 LocationError =  "Unable to retrieve location";
                 LocationStatus = LocationStatus.LocationError;
             }

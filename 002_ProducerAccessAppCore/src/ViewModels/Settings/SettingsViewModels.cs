@@ -77,9 +77,8 @@ namespace ProducerAccessApp.Core.ViewModels.Settings
 					// leaves it false and shows an error message instead.
 					InitializationComplete = true;
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					ex.ToString();
 					SaveMessage = "Unable to retrieve email address";
 				}
 			}
