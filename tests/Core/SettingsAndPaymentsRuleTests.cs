@@ -27,7 +27,7 @@ using Xunit;
 
 namespace ProducerAccessApp.Tests.Core
 {
-    /// <summary>Rules under jobs 12 and 15 to 20: the payments cache and order, settings failures, the notification payload.</summary>
+    /// <summary>Rules under the check register, settings, logout and push: the payments cache and order, settings failures, the notification payload.</summary>
     public class SettingsAndPaymentsRuleTests
     {
         /// <summary>A signed-in client whose server answers with Answer (null: the network is down).</summary>

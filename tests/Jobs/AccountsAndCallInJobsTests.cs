@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ProducerAccessApp.Tests.Jobs
 {
-    /// <summary>Jobs 3 to 10: producers, accounts, summaries, tickets, modules and call-ins.</summary>
+    /// <summary>Producers, accounts, summaries, tickets, modules and call-ins.</summary>
     public class AccountsAndCallInJobsTests
     {
         [Fact]

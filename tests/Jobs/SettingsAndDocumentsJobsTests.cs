@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ProducerAccessApp.Tests.Jobs
 {
-    /// <summary>Jobs 11 to 20, 22 and 23: statements, checks, signatures, settings, logout, push, price input, pull to refresh.</summary>
+    /// <summary>Statements, checks, signatures, settings, logout, push, price input, pull to refresh.</summary>
     public class SettingsAndDocumentsJobsTests
     {
         [Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace ProducerAccessApp.Tests.Jobs
 {
-    /// <summary>Jobs 1, 2 and 21: sign in, the menu, the offline snackbar.</summary>
+    /// <summary>Sign in, the menu, the offline snackbar.</summary>
     public class StartJobsTests
     {
         [Fact]
