@@ -25,7 +25,7 @@ namespace ProducerAccessApp.Droid.Services
             Log.Info(TAG, $"{nameof(OnTokenRefresh)}");
 
             var refreshedToken = FirebaseInstanceId.Instance.Token;
-            Log.Info(TAG, "Retreived token");
+            Log.Info(TAG, "Retrieved token");
             Log.Debug(TAG, "Refreshed token received");
             // Fire-and-forget, so "Saved Token" is logged before the send has finished.
             SendRegistrationToServer(refreshedToken);

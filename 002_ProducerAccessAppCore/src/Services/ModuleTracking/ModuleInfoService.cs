@@ -32,7 +32,7 @@ namespace ProducerAccessApp.Core.Services.ModuleTracking
         }
 
         /// <summary>
-        /// Gets module info summaries for all the produers accounts
+        /// Gets module info summaries for all the producer's accounts
         /// </summary>
         /// <param name="producerId"></param>
         /// <returns></returns>

@@ -42,7 +42,7 @@ namespace ProducerAccessApp.Core.ViewModels.ModuleTracking
         private Producer _producer;
         private ValidationHelper _validator;
         private CallInAccount _callInAccount;
-        public string _notes = "";
+        private string _notes = "";
         private bool _uploading;
         private string _uploadMessage;
         private int? _addModuleCount;
